@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityStandardAssets.ImageEffects;
 using Fungus;
-using Invector.vCharacterController;
 
 public class GameManager : MonoBehaviour
 {

@@ -28,7 +28,7 @@ public class GoblinFieldManager : MonoBehaviour {
             // runs.
             float val = sky.hour;
             
-            if(mode == GoblinSpawnMode.Default) {
+            if(mode == GoblinSpawnMode.Noon) {
                 if (val > 18f && val <= 23.99f || val >= 0f && val < 6f) {
                     spawner.spawnRatePercent = 5;
                 }

@@ -23,7 +23,7 @@ public class SaveGameController : MonoBehaviour
     public static bool opened;
     /// <summary>
     /// Index into the reversed file list used by SaveGameByCurrrentIndex; SaveGame resets it to 0
-    /// after a save made that way.
+    /// after every save, as the written file is then the newest.
     /// </summary>
     public static int currentIndex;
 
@@ -223,7 +223,8 @@ public class SaveGameController : MonoBehaviour
 
             Debug.Log(files[0]);
             // File names are yyyyMMddHHmmss timestamps, so reversing the sorted list puts the
-            // newest save first, if GetFiles returns them in ascending order.
+            // newest save first.
+            Array.Sort(files);
             Array.Reverse(files);
 
             for (int i = 0; i < files.Length; i++)
@@ -409,6 +410,7 @@ public class SaveGameController : MonoBehaviour
 
             bf.Serialize(file, data);
             file.Close();
+            currentIndex = 0;
 
             yield return new WaitForSeconds(0.5f);
 
@@ -486,10 +488,32 @@ public class SaveGameController : MonoBehaviour
         files = Directory.GetFiles(Application.persistentDataPath, "*.dat");
         if (files.Length > 0)
         {
+            Array.Sort(files);
             Array.Reverse(files);
         }
         slept = true;
         StartCoroutine("SaveGame", currentIndex);
+    }
+
+    /// <summary>
+    /// Reads the save at index of the list SetContent shows and loads its scene; GameManager.Start
+    /// restores the rest from GameManager.data.
+    /// </summary>
+    public static void LoadGame(int index)
+    {
+        string[] saves = Directory.GetFiles(Application.persistentDataPath, "*.dat");
+        Array.Sort(saves);
+        Array.Reverse(saves);
+
+        BinaryFormatter bf = new BinaryFormatter();
+        bf.Binder = new SaveDataBinder();
+        FileStream file = File.Open(saves[index], FileMode.Open);
+        GameManager.data = (PlayerData)bf.Deserialize(file);
+        file.Close();
+
+        GameManager.loadGame = true;
+        currentIndex = index;
+        SceneManager.LoadScene(GameManager.data.sceneName);
     }
 }
 
