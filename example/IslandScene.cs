@@ -10,7 +10,7 @@ using Fungus;
 /// find by name or tag, with the components and inspector values they read. Art (clips, textures,
 /// shaders) is blank placeholders that carry only a name.
 /// </summary>
-public static class IslandScene
+public static partial class IslandScene
 {
 	public const float WaterHeight = 48.5f;
 	public const float GroundHeight = 55f;
@@ -44,6 +44,7 @@ public static class IslandScene
 		GameManagerObject(ui, story);
 		Spawners(story, gameObjects);
 		Friends();
+		UISounds();
 	}
 
 	// ---------------------------------------------------------------- helpers
@@ -633,7 +634,9 @@ public static class IslandScene
 		Tool(parent, "Hoe", "attack_hoe", 20, 2, new[] { "Wood", "Stone" }, new[] { 5, 2 }, 80, "Cuts bushes and grass.");
 		Tool(parent, "Sword", "attack_sword", 30, 3, new[] { "Wood", "Stone", "Gold" }, new[] { 2, 5, 100 }, 300, "A weapon for fights.");
 
-		Item(parent, "Apple", 1, null, null, 10, "Eat it to heal 20 hp.");
+		UseItemButton apple = Add<UseItemButton>(Item(parent, "Apple", 1, null, null, 10, "Eat it to heal 20 hp."));
+		apple.animationName = "eat";
+		apple.hp = 20;
 		Item(parent, "Wood", 1, null, null, 5, "Material for crafting.");
 		Item(parent, "Stone", 1, null, null, 5, "Material for crafting.");
 		Item(parent, "Leaves", 1, null, null, 2, "Material for crafting.");
@@ -655,7 +658,8 @@ public static class IslandScene
 	{
 		GameObject item = UI(name, parent, typeof(RawImage), typeof(PointerDown), typeof(DragHandler));
 		item.GetComponent<RawImage>().texture = Tex(name);
-		item.GetComponent<DragHandler>().enabled = false;
+		// The drag stays on: an item that came into the inventory since it was last opened must still
+		// drag onto the sell and bundle panels (only the outside bar's SetOutsideButtons turns it off).
 		ItemData data = Add<ItemData>(item);
 		data.number = 0;
 		data.craftTime = craftTime;
@@ -730,8 +734,9 @@ public static class IslandScene
 		prefab.rock = Obj("Rock", t, typeof(BoxCollider), typeof(AudioSource), typeof(MeshRenderer));
 		Box(prefab.rock, new Vector3(1.5f, 1.2f, 1.5f), new Vector3(0, 0.6f, 0), false);
 		HealthBar("Canvas", prefab.rock.transform, 1.5f);
-		Pickup("Stones", prefab.rock.transform, "Stone", 3);
-		Pickup("Iron", prefab.rock.transform, "Iron", 1);
+		// Set 1 up: the broken rock sinks about 1 into the ground (Rock.Die), bringing them down to it.
+		At(Pickup("Stones", prefab.rock.transform, "Stone", 3), 0, 1, 0);
+		At(Pickup("Iron", prefab.rock.transform, "Iron", 1), 0, 1, 0);
 		At(Obj("Spawner", prefab.rock.transform), 0, 1, 0);
 		Rock rock = Add<Rock>(prefab.rock);
 		rock.hasItem = true;
@@ -743,9 +748,15 @@ public static class IslandScene
 		// Bush: the hoe trims it to its "Trimed" grass; it drops Berries.
 		prefab.bush = Obj("Bush", t, typeof(MeshRenderer), typeof(SphereCollider), typeof(AudioSource));
 		prefab.bush.GetComponent<SphereCollider>().radius = 0.8f;
+		prefab.bush.GetComponent<SphereCollider>().center = new Vector3(0, 0.8f, 0);
+		// The trim switches the SphereCollider off; the berries are picked up through this trigger,
+		// low on the ground, under the tools' swing.
+		Add<BoxCollider>(prefab.bush);
+		Box(prefab.bush, new Vector3(1.6f, 0.4f, 1.6f), new Vector3(0, 0.2f, 0), true);
 		HealthBar("EnemyCanvas", prefab.bush.transform, 1.5f);
 		GameObject trimed = Obj("Trimed", prefab.bush.transform, typeof(MeshRenderer), typeof(SphereCollider));
 		trimed.GetComponent<MeshRenderer>().enabled = false;
+		trimed.GetComponent<SphereCollider>().center = new Vector3(0, 0.5f, 0);
 		Add<Grass>(trimed).enabled = false;
 		At(Obj("Spawner", prefab.bush.transform), 0, 0.5f, 0);
 		Add<ItemObject>(prefab.bush);
@@ -760,6 +771,11 @@ public static class IslandScene
 		// Grass: the hoe cuts it at once; it leaves Fiber.
 		prefab.grass = Obj("Grass", t, typeof(MeshRenderer), typeof(SphereCollider), typeof(AudioSource));
 		prefab.grass.GetComponent<SphereCollider>().radius = 0.5f;
+		prefab.grass.GetComponent<SphereCollider>().center = new Vector3(0, 0.5f, 0);
+		// The cut switches the SphereCollider off; the fiber is picked up through this trigger, low on
+		// the ground, under the hoe's swing (Grass takes every hoe hit its colliders get).
+		Add<BoxCollider>(prefab.grass);
+		Box(prefab.grass, new Vector3(1, 0.4f, 1), new Vector3(0, 0.2f, 0), true);
 		Add<Canvas>(UI("EnemyCanvas", prefab.grass.transform));
 		At(Obj("Spawner", prefab.grass.transform), 0, 0.3f, 0);
 		Add<ItemObject>(prefab.grass);
@@ -849,6 +865,7 @@ public static class IslandScene
 		Add<EnemyRatkinWarlord>(prefab.warlord);
 		prefab.warrior = Enemy("RatkinWarrior", t, 100, 20, "Stone", 3);
 		Add<EnemyRatkinWarrior>(prefab.warrior);
+		foreach (GameObject enemy in new[] { prefab.golem, prefab.gunner, prefab.slave, prefab.warlord, prefab.warrior }) Fighter(enemy);
 	}
 
 	/// <summary>
@@ -921,7 +938,8 @@ public static class IslandScene
 		for (int i = 0; i < 5; i++)
 		{
 			GameObject tent = Obj("Tent_" + i, t, typeof(BoxCollider), typeof(AudioSource), typeof(MeshRenderer));
-			Box(tent, new Vector3(3, 2.5f, 3), new Vector3(0, 1.25f, 0), false);
+			// The spawners turn a tent -90 degrees about x, so its local z is up.
+			Box(tent, new Vector3(3, 3, 2.5f), new Vector3(0, 0, 1.25f), false);
 			HealthBar("EnemyCanvas", tent.transform, 3);
 			Obj("Spawner", tent.transform);
 			EnemyTent enemyTent = Add<EnemyTent>(tent);
@@ -1110,6 +1128,9 @@ public static class IslandScene
 		NPCInOrOut inOrOut = Add<NPCInOrOut>(house);
 		inOrOut.npc = npc;
 		inOrOut.flowchart = flowchart;
+		// The villager starts inside (hidden until the player comes near): sent out while the
+		// player is away, Out would look for its NPCRange on a hidden villager.
+		inOrOut.mode = 0;
 	}
 
 	// ---------------------------------------------------------------- player
@@ -1318,5 +1339,7 @@ public static class IslandScene
 		playerBoat.sail = Obj("Sail", boat.transform, typeof(MeshRenderer));
 		playerBoat.sail.SetActive(false);
 		playerBoat.voyageableIslands = new List<string>();
+		// A new game's boat waits at the first dock (a loaded boat keeps its saved place).
+		playerBoat.moveToDock = true;
 	}
 }

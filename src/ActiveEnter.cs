@@ -1,7 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// On a house: active is true while the player is inside the house's trigger.
+/// On a house: active is true while the player is inside the house's trigger. The villager the
+/// house holds (its child while it is home) shows only while active, as NPCInOrOut.NPCWorldSpace
+/// expects: it hides a villager it brings home while the player is away.
 /// </summary>
 public class ActiveEnter : MonoBehaviour
 {
@@ -12,6 +14,7 @@ public class ActiveEnter : MonoBehaviour
 		if (other.tag == "Player")
 		{
 			active = true;
+			Show(true);
 		}
 	}
 
@@ -20,6 +23,15 @@ public class ActiveEnter : MonoBehaviour
 		if (other.tag == "Player")
 		{
 			active = false;
+			Show(false);
+		}
+	}
+
+	void Show(bool b)
+	{
+		foreach (NPC npc in GetComponentsInChildren<NPC>(true))
+		{
+			npc.gameObject.SetActive(b);
 		}
 	}
 }

@@ -106,8 +106,7 @@ public class BoatHouseSpawner : MonoBehaviour {
 
 							Transform bo = h.transform.Find("Boat");
 							// Boat goes on the -4.5 side when the terrain there is above 50.5,
-							// else on the +4.5 side; its height uses the first side's sample
-							// either way.
+							// else on the +4.5 side; its height is sampled on its side.
 							float boH = Terrain.activeTerrain.SampleHeight (h.transform.TransformPoint (-4.5f, 0, 0) );
 							if(boH > 50.5f)
 							{
@@ -116,6 +115,7 @@ public class BoatHouseSpawner : MonoBehaviour {
 							else
 							{
 								bo.position = h.transform.TransformPoint (4.5f, 0, 0);
+								boH = Terrain.activeTerrain.SampleHeight (bo.position);
 							}
 
 							bo.position = new Vector3(bo.transform.position.x, boH-.5f,  bo.transform.position.z);
@@ -158,9 +158,10 @@ public class BoatHouseSpawner : MonoBehaviour {
 		// Loading skips dock placement by marking it already done.
 		ds.standby = 0;
 
+		// Children go, except the placed house, which is reused below.
 		for (int i = 0; i < transform.childCount; i++)
 		{
-			Destroy (gameObject);
+			if (transform.GetChild (i).name != "Boat House") Destroy (transform.GetChild (i).gameObject);
 		}
 
 		BoatHouseSpawnerData data = JsonUtility.FromJson<BoatHouseSpawnerData> (json);

@@ -87,6 +87,7 @@ public class BundleController : MonoBehaviour
             // Reshows slots that an earlier SetRequiredItems hid and removes their item icons.
             if (!requiredItems.GetChild(i).gameObject.activeSelf)
                 requiredItems.GetChild(i).gameObject.SetActive(true);
+            droppedItems.GetChild(i).gameObject.SetActive(true);
                 
             if (requiredItems.GetChild(i).childCount > 0)
                 Destroy(requiredItems.GetChild(i).GetChild(0).gameObject);

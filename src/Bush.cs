@@ -62,7 +62,7 @@ public class Bush : MonoBehaviour {
         if (canvas.activeSelf) {
             Vector3 screenPos = cam.WorldToScreenPoint(new Vector3(transform.position.x, transform.position.y + sliderHeight, transform.position.z));
             sliderPosition.transform.position = new Vector3(screenPos.x, screenPos.y, 0f);
-            if (timer > 12f) {
+            if (timer > 4f) {
                 canvas.SetActive(false);
             }
         }

@@ -130,7 +130,7 @@ public class CraftController : MonoBehaviour {
     }
 
     void Clear() {
-        craftName.name = string.Empty;
+        craftName.text = string.Empty;
         craftImage.transform.GetChild (0).GetComponent<RawImage> ().texture = null;
         for (int i = 0; i < 4; i++) {
             RawImage icon = requirements[i].transform.FindChild("Icon").GetChild(0).GetComponent<RawImage>();

@@ -148,9 +148,8 @@ public class DockSpawner : MonoBehaviour
 
 	void Rotate360(Transform t, int i)
 	{
-		// Each step turns the dock 1 degree while the counter adds 15; the dock is removed after
-		// 24 steps, so about 24 degrees are swept.
-		t.rotation = Quaternion.Euler (t.rotation.eulerAngles.x, t.rotation.eulerAngles.y - 1, t.rotation.eulerAngles.z );
+		// Each step turns the dock 15 degrees; the dock is removed after 24 steps, a full turn.
+		t.rotation = Quaternion.Euler (t.rotation.eulerAngles.x, t.rotation.eulerAngles.y - 15, t.rotation.eulerAngles.z );
 
 		angles [i] += 15;
 

@@ -39,7 +39,7 @@ public class EnemyRatkinGunner : MonoBehaviour
         nav = GetComponent<NavMeshAgent> ();
         if (nav == null)
         {
-            gameObject.AddComponent<NavMeshAgent> ();
+            nav = gameObject.AddComponent<NavMeshAgent> ();
         }
         enemyAttack = GetComponent<EnemyAttack> ();
         enemyHealth = GetComponent<EnemyHealth> ();

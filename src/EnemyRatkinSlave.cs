@@ -38,7 +38,7 @@ public class EnemyRatkinSlave : MonoBehaviour
         nav = GetComponent<NavMeshAgent> ();
         if (nav == null)
         {
-            gameObject.AddComponent<NavMeshAgent> ();
+            nav = gameObject.AddComponent<NavMeshAgent> ();
         }
         enemyAttack = GetComponent<EnemyAttack> ();
         enemyHealth = GetComponent<EnemyHealth> ();

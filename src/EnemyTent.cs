@@ -134,7 +134,7 @@ public class EnemyTent : MonoBehaviour {
 
     IEnumerator Die() {
         // Detach Spanwer's children...
-        for (int i = 0; i < spawner.childCount; i++) {
+        for (int i = spawner.childCount - 1; i >= 0; i--) {
             spawner.GetChild(i).SetParent(transform.parent);
         }
         spawner.gameObject.SetActive(false);

@@ -132,6 +132,7 @@ public class GameManager : MonoBehaviour
 	public void SetData()
 	{
 		SaveDictionary();
+		data.dictionary = dictionary;
 		data.playTime = playTime;
 		data.level = PlayerHealth.level;
 		data.hp = PlayerHealth.hp;

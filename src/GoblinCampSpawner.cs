@@ -160,7 +160,7 @@ public class GoblinCampSpawner : MonoBehaviour {
         return tents[index[rand]];
     }
 
-    // !!!!!!!!!!!!!!! For SaveLoadData.cs use !!!!!!!!!!!!!!!
+    // !!!!!!!!!!!!!!! For SaveGameController use !!!!!!!!!!!!!!!
     public string SaveToJson() {
         string json = string.Empty;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <remarks>
-/// PlayingData.cs calls this script
+/// The save menu (SaveGameController) calls this script
 /// </remarks>
 public class HouseManager : MonoBehaviour {
     public Fungus.Flowchart flowchart;
@@ -55,7 +55,7 @@ public class HouseManager : MonoBehaviour {
             defaultActivities = false;
         }
 
-        // !!!! For SaveAndLoadData.cs use !!!!
+        // !!!! For SaveGameController use !!!!
         if (transform.childCount >= hs.objects.Length) {
             // State is reapplied every tick, so values written to activities (for example by
             // loading) take effect.
@@ -110,7 +110,7 @@ public class HouseManager : MonoBehaviour {
                 pinGO.SetActive(false);
 
                 NPCInOrOut script = transform.Find(name).GetComponent<NPCInOrOut>();
-                if(script!=null) {
+                if(script!=null && !b) {
                     script.mode = 2f;
                 }
             }

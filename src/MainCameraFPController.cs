@@ -53,7 +53,7 @@ public class MainCameraFPController : MonoBehaviour {
 			lookAtPosition = player.transform.TransformPoint (0.0f, lookAtHeight, 0.6f);
 			transform.position = player.transform.TransformPoint (0.0f, height, 0.2f);
 		}
-		if (playerUI.activeSelf && !InventoryController.opened) {
+		if (playerUI.GetComponent<Canvas> ().enabled && !InventoryController.opened) {
 			if (Input.GetKey (KeyCode.L)) {
 				RotateAround (2.0f);
 			}

@@ -134,7 +134,7 @@ public class PlayerAudio : MonoBehaviour
 
 	void AudioDrink()
 	{
-		PlayClip(src, eat, 1, 1f);
+		PlayClip(src, drink, 1, 1f);
 	}
 
 	void AudioEat()

@@ -90,9 +90,6 @@ public class PlayerHealth : MonoBehaviour {
        
         float damage = RandomValue(value);
         
-        // Moves the passed transform up one unit in its own space before the hit effect, so the
-        // caller's object is changed.
-        t.transform.position = t.transform.TransformPoint(0f,1f,0f);
         hits.GunHit(t);
         Damaged(damage);
    }
@@ -172,7 +169,7 @@ public class PlayerHealth : MonoBehaviour {
         
         if(ptc != null) ptc.enabled = false;
         
-        TouchTPController ttc = GetComponent<TouchTPController>();
+        TouchTPController ttc = GameObject.Find("PlayerTouchPad").GetComponent<TouchTPController>();
         if(ttc != null) ttc.enabled = false;
 
         anim.SetTrigger("die");

@@ -40,9 +40,8 @@ public class PlayerRBController : MonoBehaviour {
       
       Player p = GetComponent<Player>();
       
-      // TouchPad must exist in keyboard mode, or GameObject.Find returns null and this line
-      // throws.
-      if(p.keyboard) GameObject.Find("TouchPad").GetComponent<TouchTPController>().enabled = false;
+      // PlayerTouchPad must hold a TouchTPController in keyboard mode, or this line throws.
+      if(p.keyboard) GameObject.Find("PlayerTouchPad").GetComponent<TouchTPController>().enabled = false;
       else this.enabled = false;
       
       walkSpeed = GetComponent<Player>().walkSpeed;

@@ -22,10 +22,10 @@ public class RateAppController : MonoBehaviour
         if (rateApp)
         {
             rateApp = false;
-            // Every time the prompt opens, another listener is added to the same button, so
-            // earlier ones remain and Rate may run more than once.
             confirm.Open("Please take a moment to rate Green Hills in the Play Store.", "OK");
-            confirm.GetButton().onClick.AddListener(() => { Rate(); });
+            // The earlier prompt's listener is taken off, so one OK runs Rate once.
+            confirm.GetButton().onClick.RemoveListener(Rate);
+            confirm.GetButton().onClick.AddListener(Rate);
         }
     }
 

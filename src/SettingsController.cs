@@ -288,6 +288,7 @@ public class SettingsController : MonoBehaviour
 	}
 
 	void SetSoundVolume(float f) {
+		SettingsController.soundVolume = f;
 	}
 
 	void SetDefaultValues () {
@@ -361,8 +362,6 @@ public class SettingsController : MonoBehaviour
 	}
 
 	public void SaveSettings() {
-		PlayerPrefs.Save();
-
 		//Bool to save to preferences
 		int fullScreenTemp;
 		// PlayerPrefs has no bool type, so fullscreen is stored as 1 or 0.
@@ -384,6 +383,7 @@ public class SettingsController : MonoBehaviour
         PlayerPrefs.SetInt("shadowType", SettingsController.shadowType);
 		PlayerPrefs.SetInt("vSync", SettingsController.vSync);
         PlayerPrefs.SetInt("frameRate", SettingsController.frameRate);
+		PlayerPrefs.Save();
        	
       	Debug.Log("saved playerPrefs resolution="+PlayerPrefs.GetInt("resolution"));
 	}

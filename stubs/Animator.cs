@@ -1,7 +1,8 @@
 // Stand-in for Unity's Animator and legacy Animation (host engine); not Unity's code.
 // An animator controller is an asset, so the host gives each animator its states (name, tag,
 // length). A set trigger enters the state of the same name, which lasts its length and then
-// returns to the idle state. Nothing moves: only the state and the parameters are kept.
+// returns to the idle state. Nothing moves: only the state and the parameters are kept, and the
+// objects a state's clip shows (a clip's active curve) are active only while it plays.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -33,6 +34,7 @@ namespace UnityEngine
 			public string name;
 			public string tag;
 			public float length;
+			public GameObject[] shown;
 		}
 
 		// The states of the controller, given by the host.
@@ -91,6 +93,7 @@ namespace UnityEngine
 		void Step(float deltaTime)
 		{
 			State s = Current();
+			State before = s;
 			time += deltaTime * speed;
 			// A state other than idle ends after its length (give or take float rounding); a length of 0
 			// or less never ends.
@@ -111,9 +114,24 @@ namespace UnityEngine
 					break;
 				}
 			}
+			State after = Current();
+			if (after != before)
+			{
+				Show(before, false);
+				Show(after, true);
+			}
 		}
 
-		internal void SetState(string name, string tag, float length)
+		static void Show(State s, bool active)
+		{
+			if (s.shown == null) return;
+			foreach (GameObject go in s.shown)
+			{
+				if (go != null) go.SetActive(active);
+			}
+		}
+
+		internal void SetState(string name, string tag, float length, GameObject[] shown)
 		{
 			State s = Find(name);
 			if (s == null)
@@ -123,6 +141,7 @@ namespace UnityEngine
 			}
 			s.tag = tag;
 			s.length = length;
+			s.shown = shown;
 		}
 
 		/// <summary>Called by the loop after Update: advances every running animator by one step.</summary>
@@ -168,11 +187,12 @@ namespace UnityEngine
 		/// <summary>
 		/// Gives an animator a state of its controller (or changes one): its tag, and its length in
 		/// seconds after which it returns to the state tagged "idle" (the first state when none is);
-		/// a length of 0 or less keeps the state until a trigger leaves it.
+		/// a length of 0 or less keeps the state until a trigger leaves it. The shown objects (as a
+		/// clip's active curve would, e.g. a weapon's hitbox in a swing) are active only in this state.
 		/// </summary>
-		public static void SetAnimatorState(Animator animator, string state, string tag, float length)
+		public static void SetAnimatorState(Animator animator, string state, string tag, float length, params GameObject[] shown)
 		{
-			animator.SetState(state, tag, length);
+			animator.SetState(state, tag, length, shown);
 		}
 	}
 }

@@ -20,6 +20,7 @@ public static class Island
 	{
 		RestoreStatics();
 		UnityHost.Reset();
+		if (Directory.Exists(UnityHost.DataPath) && UnityHost.DataPath.Contains("island-test-")) Directory.Delete(UnityHost.DataPath, true);
 		string folder = Path.Combine(Path.GetTempPath(), "island-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		UnityHost.DataPath = folder;
@@ -44,12 +45,23 @@ public static class Island
 
 	public static GameObject Find(string name) { return GameObject.Find(name); }
 
-	/// <summary>A tap on a UI object: pointer down then up, as the event system sends it.</summary>
+	/// <summary>A tap on a UI object as the event system sends it: pointer down, a step, pointer up, a step.</summary>
 	public static void Tap(GameObject target)
 	{
 		PointerEventData e = new PointerEventData(EventSystem.current) { pointerEnter = target };
 		foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
+		UnityHost.Step();
 		foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
+		UnityHost.Step();
+	}
+
+	/// <summary>A key held for one step, then released for one.</summary>
+	public static void Press(KeyCode key)
+	{
+		UnityHost.SetKey(key, true);
+		UnityHost.Step();
+		UnityHost.SetKey(key, false);
+		UnityHost.Step();
 	}
 
 	public static void NoExceptions()

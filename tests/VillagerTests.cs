@@ -1,0 +1,109 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>J10 (villagers live and fight) and J11 (the bird friend and its chest).</summary>
+public class VillagerTests
+{
+	static Transform Player { get { return GameObject.FindGameObjectWithTag("Player").transform; } }
+
+	static void Teleport(Vector3 p)
+	{
+		CharacterController cc = Player.GetComponent<CharacterController>();
+		cc.enabled = false;
+		Player.position = p;
+		cc.enabled = true;
+	}
+
+	static void Press(KeyCode k) { UnityHost.SetKey(k, true); UnityHost.Step(); UnityHost.SetKey(k, false); UnityHost.Step(); }
+
+	[Fact]
+	public void AVillagerKillsItsTargetAndOnlyThePlayersKillPaysExp()
+	{
+		Island.Start();
+		Vector3 c = IslandScene.Center + new Vector3(0, 0, 30);
+		NPC guard = IslandScene.Villager("Guard", c, Weapon.Sword);
+		NPCHealth thief = IslandScene.Villager("Thief", c + new Vector3(0, 0, 2), Weapon.Sword).GetComponent<NPCHealth>();
+		thief.damagedByNPC = true;
+		thief.hp = 40;
+		guard.target = thief.transform;
+		guard.combat = true;
+		UnityHost.Run(10f);
+
+		Assert.True(thief.hp <= 0);
+		Assert.True(thief.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsTag("die"));
+		Assert.True(guard.target == null);
+		Assert.Equal(0f, PlayerHealth.exp);
+
+		// The player's axe swing kills a villager standing in front: its exp is paid.
+		NPCHealth bandit = IslandScene.Villager("Bandit", Player.position + Player.forward * 1.2f, Weapon.Sword).GetComponent<NPCHealth>();
+		bandit.GetComponent<NPC>().behaviour = global::Behaviour.Standing;
+		bandit.hp = 5;
+		bandit.exp = 30;
+		Press(KeyCode.Z);
+		UnityHost.Run(0.3f);
+		Press(KeyCode.M);
+		UnityHost.Run(0.6f);
+		Press(KeyCode.M);
+		UnityHost.Run(2f);
+		Assert.True(bandit.hp <= 0);
+		Assert.Equal(30f, PlayerHealth.exp);
+		Island.NoExceptions();
+	}
+
+	[Fact]
+	public void AVillagerShowsAndWalksItsRoutineOnlyWhileThePlayerIsNearItsHouse()
+	{
+		Island.Start();
+		UnityHost.Run(1f);
+		Transform houses = GameObject.Find("HouseSpawner").transform;
+		houses.GetComponent<HouseManager>().SetActivity("Alchemy", 2);
+		Transform house = houses.Find("Alchemy");
+		NPC villager = house.GetComponent<NPCInOrOut>().npc;
+		UnityHost.Run(1f);
+		Assert.False(villager.gameObject.activeSelf);
+
+		Teleport(house.position + house.forward * 3);
+		UnityHost.Run(1f);
+		Assert.True(villager.gameObject.activeSelf);
+		Vector3 p = villager.transform.position;
+		UnityHost.Run(10f);
+		Assert.NotEqual(p, villager.transform.position);
+
+		Teleport(house.position + house.forward * 30);
+		UnityHost.Run(1f);
+		Assert.False(villager.gameObject.activeSelf);
+		Island.NoExceptions();
+	}
+
+	[Fact]
+	public void TheBirdsChestKeepsItsLevelAndGivesItsReward()
+	{
+		Island.Start();
+		UnityHost.Run(1f);
+		BirdFriend bird = GameObject.FindGameObjectWithTag("birdFriend").GetComponent<BirdFriend>();
+		Assert.True(GameObject.Find("UIs").GetComponent<MapController>().GetPinExists(bird.transform));
+
+		bird.DropChest(3);
+		UnityHost.Step();
+		TreasureChest chest = GameObject.Find("RewardedChest(Clone)").GetComponent<TreasureChest>();
+		Assert.Equal(3, chest.level);
+		Teleport(chest.transform.position);
+		UnityHost.Run(0.2f);
+		UnityHost.SetButton("Jump", true);
+		UnityHost.Step();
+		UnityHost.SetButton("Jump", false);
+		UnityHost.Run(3f);
+		Assert.Equal(300, InventoryController.golds);
+		Transform apples = GameObject.Find("UIs").GetComponent<InventoryController>().outsideButtons.transform.GetChild(3);
+		Assert.Equal(10 + 3 * 3, apples.GetChild(0).GetComponent<ItemData>().number);
+		Assert.True(chest == null);
+
+		// Waiting to be met (GoblinCampManager), it chases the player.
+		Teleport(Player.position + new Vector3(40, 0, 0));
+		float d = Vector3.Distance(bird.transform.position, Player.position);
+		Object.FindObjectOfType<GoblinCampManager>().waitForBird = true;
+		UnityHost.Run(5f);
+		Assert.True(Vector3.Distance(bird.transform.position, Player.position) < d - 5);
+		Island.NoExceptions();
+	}
+}
