@@ -10,31 +10,13 @@ public class FightingTests
 {
 	static GameObject Player() { return GameObject.FindGameObjectWithTag("Player"); }
 
-	static void Press(KeyCode key)
-	{
-		UnityHost.SetKey(key, true);
-		UnityHost.Step();
-		UnityHost.SetKey(key, false);
-		UnityHost.Step();
-	}
-
-	/// <summary>A finger on the button for one step, then lifted: the readers poll PointerDown.down.</summary>
-	static void Tap(GameObject button)
-	{
-		PointerEventData e = new PointerEventData(EventSystem.current);
-		button.GetComponent<PointerDown>().OnPointerDown(e);
-		UnityHost.Step();
-		button.GetComponent<PointerDown>().OnPointerUp(e);
-		UnityHost.Step();
-	}
-
 	/// <summary>Z selects the axe's slot and M draws it.</summary>
 	static void DrawAxe()
 	{
 		UnityHost.Run(0.5f);
-		Press(KeyCode.Z);
+		Island.Press(KeyCode.Z);
 		UnityHost.Run(0.3f);
-		Press(KeyCode.M);
+		Island.Press(KeyCode.M);
 		UnityHost.Run(0.6f);
 	}
 
@@ -51,14 +33,14 @@ public class FightingTests
 		PlayerAttack attack = Player().GetComponent<PlayerAttack>();
 		Animator anim = Player().GetComponent<Animator>();
 		UnityHost.Run(0.5f);
-		Tap(Island.Find("OutsideButtons").transform.GetChild(0).gameObject);
-		Tap(Island.Find("ActionButton"));
+		Island.Tap(Island.Find("OutsideButtons").transform.GetChild(0).gameObject);
+		Island.Tap(Island.Find("ActionButton"));
 		UnityHost.Run(0.6f);
 		Assert.Equal("Axe", attack.currentWeapon);
 		Assert.True(Player().transform.Find("X-WeaponTrail/PlayerWeapons/Axe").gameObject.activeSelf);
 		Assert.False(PlayerAttack.attack);
 
-		Press(KeyCode.M);
+		Island.Press(KeyCode.M);
 		Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsTag("attack"));
 		Assert.True(PlayerAttack.attack);
 		Assert.Equal(100, PlayerHealth.mp);
@@ -72,9 +54,9 @@ public class FightingTests
 	{
 		Island.Start();
 		DrawAxe();
-		Press(KeyCode.M);
+		Island.Press(KeyCode.M);
 		UnityHost.Run(0.25f);
-		Press(KeyCode.M);
+		Island.Press(KeyCode.M);
 		Assert.True(Player().GetComponent<Animator>().GetBool("combo"));
 		UnityHost.Run(1.5f);
 		Assert.Equal(95, PlayerHealth.mp);
@@ -155,7 +137,7 @@ public class FightingTests
 
 		for (int i = 0; i < 8 && health.hp > 0; i++)
 		{
-			Press(KeyCode.M);
+			Island.Press(KeyCode.M);
 			UnityHost.Run(1f);
 		}
 		Assert.True(health.hp <= 0);

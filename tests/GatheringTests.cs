@@ -33,17 +33,6 @@ public class GatheringTests
 		UnityHost.Run(wait);
 	}
 
-	/// <summary>A press held over a step: PointerDown's readers poll it in FixedUpdate.</summary>
-	static void Press(string button)
-	{
-		PointerDown p = Island.Find(button).GetComponent<PointerDown>();
-		PointerEventData e = new PointerEventData(EventSystem.current) { pointerEnter = p.gameObject };
-		p.OnPointerDown(e);
-		UnityHost.Step();
-		p.OnPointerUp(e);
-		UnityHost.Step();
-	}
-
 	static void Drag(GameObject item, GameObject onto)
 	{
 		PointerEventData e = new PointerEventData(EventSystem.current) { pointerEnter = onto, pointerDrag = item };
@@ -134,7 +123,7 @@ public class GatheringTests
 	{
 		Start();
 		InventoryController ic = Inventory();
-		Press("OpenInventory");
+		Island.Tap(Island.Find("OpenInventory"));
 		Assert.True(InventoryController.opened);
 		Assert.Equal("Axe", ic.insideButtons.transform.GetChild(0).GetChild(0).name);
 		UnityHost.Step();
@@ -152,7 +141,7 @@ public class GatheringTests
 		Assert.Same(slots.GetChild(7), stack.transform.parent);
 		Assert.Null(DragHandler.item);
 
-		Press("CloseInventory");
+		Island.Tap(Island.Find("CloseInventory"));
 		Assert.False(InventoryController.opened);
 		Assert.Equal("Axe", ic.outsideButtons.transform.GetChild(0).GetChild(0).name);
 		UnityHost.Step();

@@ -13,16 +13,6 @@ using Xunit;
 
 public class SaveTests
 {
-	/// <summary>A finger on the button for one step, then lifted.</summary>
-	static void Press(GameObject button)
-	{
-		PointerDown p = button.GetComponent<PointerDown>();
-		p.OnPointerDown(new PointerEventData(EventSystem.current));
-		UnityHost.Step();
-		p.OnPointerUp(new PointerEventData(EventSystem.current));
-		UnityHost.Step();
-	}
-
 	/// <summary>Saves are named by the wall clock's second (the loop runs faster than it): wait for the next one.</summary>
 	static void NextSecond()
 	{
@@ -34,7 +24,7 @@ public class SaveTests
 	static void Save(GameObject panel)
 	{
 		NextSecond();
-		Press(panel);
+		Island.Tap(panel);
 		UnityHost.Run(1.6f);
 	}
 
@@ -50,8 +40,8 @@ public class SaveTests
 
 	static void OpenSaveMenu()
 	{
-		Press(Island.Find("OpenInventory"));
-		Press(Island.Find("OpenSave"));
+		Island.Tap(Island.Find("OpenInventory"));
+		Island.Tap(Island.Find("OpenSave"));
 	}
 
 	[Fact]
@@ -85,7 +75,7 @@ public class SaveTests
 		Save(Menu().content.GetChild(2).gameObject);
 		Assert.False(File.Exists(first));
 		Assert.Equal(new[] { "No.2", "500 Golds", "600 Golds" }, new[] { Text(2, "Number"), Text(2, "Golds"), Text(1, "Golds") });
-		Press(Island.Find("CloseSave"));
+		Island.Tap(Island.Find("CloseSave"));
 		Assert.False(SaveGameController.opened);
 		Assert.True(Island.Find("InventoryUI").GetComponent<Canvas>().enabled);
 
@@ -125,7 +115,7 @@ public class SaveTests
 		Assert.False(File.Exists(menuSave));
 
 		// The quit button's block fades out to the title.
-		Press(Island.Find("UIs").transform.Find("SaveGameUI/QuitButton").gameObject);
+		Island.Tap(Island.Find("UIs").transform.Find("SaveGameUI/QuitButton").gameObject);
 		UnityHost.Run(2.1f);
 		Assert.Equal("Title", SceneManager.GetActiveScene().name);
 		Island.NoExceptions();

@@ -15,15 +15,6 @@ public class StoryTests
 
 	static Transform PlayerT() { return GameObject.FindGameObjectWithTag("Player").transform; }
 
-	/// <summary>A touch button held for one step, so FixedUpdate sees PointerDown.down.</summary>
-	static void Press(GameObject button)
-	{
-		PointerEventData e = new PointerEventData(EventSystem.current);
-		button.GetComponent<PointerDown>().OnPointerDown(e);
-		UnityHost.Step();
-		button.GetComponent<PointerDown>().OnPointerUp(e);
-	}
-
 	static void Walk(float vertical, float seconds)
 	{
 		UnityHost.SetAxis("Vertical", vertical);
@@ -46,7 +37,7 @@ public class StoryTests
 		Assert.False(Player.jump);
 		Assert.Equal("Talk", UI("PlayerUI/JumpButton/Text").GetComponent<Text>().text);
 		Assert.Equal(0f, shade.color.a);
-		Press(UI("PlayerUI/JumpButton"));
+		Island.Tap(UI("PlayerUI/JumpButton"));
 		Assert.True(talk.flowchart.HasExecutingBlocks());
 		Assert.False(hud.enabled);
 		UnityHost.Step();
@@ -114,7 +105,7 @@ public class StoryTests
 		UnityHost.Run(1f);
 		MapController map = On<MapController>("UIs");
 		Canvas hud = UI("PlayerUI").GetComponent<Canvas>();
-		Press(UI("PlayerUI/OpenMap"));
+		Island.Tap(UI("PlayerUI/OpenMap"));
 		Assert.True(UI("MapUI").activeSelf);
 		Assert.False(hud.enabled);
 		Assert.Equal(PlayerT().position.x, GameObject.Find("MapCamera").transform.position.x, 2);
@@ -125,7 +116,7 @@ public class StoryTests
 		map.RemovePin(spot);
 		UnityHost.Step();
 		Assert.False(map.GetPinExistsByName("Spot"));
-		Press(UI("MapUI/CloseMap"));
+		Island.Tap(UI("MapUI/CloseMap"));
 		Assert.False(UI("MapUI").activeSelf);
 		Assert.True(hud.enabled);
 
@@ -133,13 +124,13 @@ public class StoryTests
 		Camera miniCamera = GameObject.Find("MiniMapCamera").GetComponent<Camera>();
 		Image compass = miniMap.transform.Find("Compass").GetComponent<Image>();
 		Assert.True(compass.enabled);
-		Press(miniMap);
+		Island.Tap(miniMap);
 		Assert.Equal(0f, miniMap.GetComponent<CanvasGroup>().alpha);
-		Press(miniMap);
+		Island.Tap(miniMap);
 		Assert.Equal(1f, miniMap.GetComponent<CanvasGroup>().alpha);
 		Assert.True(miniCamera.enabled);
 		Assert.False(compass.enabled);
-		Press(miniMap);
+		Island.Tap(miniMap);
 		Assert.False(miniCamera.enabled);
 		Assert.True(compass.enabled);
 		Assert.Equal(PlayerT().position.x, miniCamera.transform.position.x, 2);
@@ -152,8 +143,8 @@ public class StoryTests
 		Island.Start();
 		UnityHost.Run(1.5f);
 		SettingsController settings = On<SettingsController>("UIs");
-		Press(UI("PlayerUI/OpenInventory"));
-		Press(UI("InventoryUI/Icons/OpenSettings"));
+		Island.Tap(UI("PlayerUI/OpenInventory"));
+		Island.Tap(UI("InventoryUI/Icons/OpenSettings"));
 		Assert.True(UI("SettingsUI").GetComponent<Canvas>().enabled);
 		settings.sensitivitySlider.value = 2.5f;
 		settings.distanceSlider.value = 10;

@@ -16,16 +16,6 @@ public class TradingTests
 		ic = uis.GetComponent<InventoryController>();
 	}
 
-	/// <summary>A tap a poller sees: pointer down, a step, pointer up, a step.</summary>
-	static void Tap(GameObject g)
-	{
-		PointerDown p = g.GetComponent<PointerDown>();
-		p.OnPointerDown(null);
-		UnityHost.Step();
-		p.OnPointerUp(null);
-		UnityHost.Step();
-	}
-
 	static void Jump()
 	{
 		UnityHost.SetButton("Jump", true);
@@ -71,14 +61,14 @@ public class TradingTests
 		Start();
 		ic.AddItem("Wood", 5);
 		ic.AddItem("Fiber", 2);
-		Tap(Island.Find("OpenInventory"));
-		Tap(Island.Find("OpenCraftList"));
+		Island.Tap(Island.Find("OpenInventory"));
+		Island.Tap(Island.Find("OpenCraftList"));
 		CraftListController list = uis.GetComponent<CraftListController>();
 		Transform content = list.content.transform;
 		Assert.Equal("Craft List", list.craftList.transform.Find("Title").GetChild(0).GetComponent<Text>().text);
 		Assert.Equal(new[] { "Tent", "Campfire", "Torch" }, new[] { Name(content.GetChild(0)), Name(content.GetChild(1)), Name(content.GetChild(2)) });
 
-		Tap(content.GetChild(2).gameObject);
+		Island.Tap(content.GetChild(2).gameObject);
 		UnityHost.Run(0.2f);
 		CraftController craft = uis.GetComponent<CraftController>();
 		Assert.Equal("Torch", craft.craftName.text);
@@ -92,9 +82,9 @@ public class TradingTests
 		Assert.Equal(0, Number("Fiber"));
 		Assert.Equal("CraftWood", uis.GetComponent<AudioSource>().clip.name);
 
-		Tap(Island.Find("CloseCraft"));
+		Island.Tap(Island.Find("CloseCraft"));
 		Assert.Equal(string.Empty, craft.craftName.text);
-		Tap(content.GetChild(1).gameObject);
+		Island.Tap(content.GetChild(1).gameObject);
 		UnityHost.Run(0.2f);
 		craft.craftButton.OnPointerDown(null);
 		UnityHost.Run(2.1f);
@@ -120,7 +110,7 @@ public class TradingTests
 		Assert.Equal("Torch", Name(list.content.transform.GetChild(0)));
 		Assert.Equal(1, list.content.transform.childCount);
 
-		Tap(Island.Find("CloseCraftList"));
+		Island.Tap(Island.Find("CloseCraftList"));
 		crafter.enabled = false;
 		Jump();
 		Assert.False(list.opened);
@@ -138,12 +128,12 @@ public class TradingTests
 		Assert.Equal("Axe", Name(axe));
 		Assert.Equal("100G", axe.Find("Price").GetComponent<Text>().text);
 
-		Tap(axe.gameObject);
+		Island.Tap(axe.gameObject);
 		UnityHost.Run(0.2f);
 		Assert.Equal(20, InventoryController.golds);
 		Assert.Equal("Axe", ic.inventory.transform.GetChild(0).GetChild(0).name);
 
-		Tap(axe.gameObject);
+		Island.Tap(axe.gameObject);
 		UnityHost.Run(0.2f);
 		Assert.Equal("Not much having golds.", shop.infoText.text);
 		Assert.Equal(20, InventoryController.golds);
@@ -161,7 +151,7 @@ public class TradingTests
 		SellController sell = uis.GetComponent<SellController>();
 		Drag(ic.FindVisibleItem("Wood"), sell.itemPanel.gameObject);
 		Assert.Equal("Selling Price: 20 Golds", sell.priceText.text);
-		Tap(sell.sellButton.gameObject);
+		Island.Tap(sell.sellButton.gameObject);
 		UnityHost.Run(0.5f);
 		Assert.Equal(20, InventoryController.golds);
 		Assert.Equal(0, Number("Wood"));
@@ -170,7 +160,7 @@ public class TradingTests
 		Transform slot = berry.transform.parent;
 		Drag(berry, sell.itemPanel.gameObject);
 		Assert.Equal(sell.itemPanel, berry.transform.parent);
-		Tap(Island.Find("CloseSell"));
+		Island.Tap(Island.Find("CloseSell"));
 		UnityHost.Run(0.5f);
 		Assert.Equal(slot, berry.transform.parent);
 		Assert.Equal(20, InventoryController.golds);
@@ -217,7 +207,7 @@ public class TradingTests
 		Assert.Equal("BundleComplete", bundle.GetComponent<AudioSource>().clip.name);
 
 		// A later bundle of three gets its third drop slot back.
-		Tap(bundle.closeBundle.gameObject);
+		Island.Tap(bundle.closeBundle.gameObject);
 		bundle.OpenBundle();
 		bundle.SetRequiredItems(new[] { "Wood", "Stone", "Iron" }, new[] { 5, 5, 1 });
 		Assert.True(dropped.GetChild(2).gameObject.activeSelf);

@@ -14,8 +14,6 @@ public class VillagerTests
 		cc.enabled = true;
 	}
 
-	static void Press(KeyCode k) { UnityHost.SetKey(k, true); UnityHost.Step(); UnityHost.SetKey(k, false); UnityHost.Step(); }
-
 	[Fact]
 	public void AVillagerKillsItsTargetAndOnlyThePlayersKillPaysExp()
 	{
@@ -39,11 +37,11 @@ public class VillagerTests
 		bandit.GetComponent<NPC>().behaviour = global::Behaviour.Standing;
 		bandit.hp = 5;
 		bandit.exp = 30;
-		Press(KeyCode.Z);
+		Island.Press(KeyCode.Z);
 		UnityHost.Run(0.3f);
-		Press(KeyCode.M);
+		Island.Press(KeyCode.M);
 		UnityHost.Run(0.6f);
-		Press(KeyCode.M);
+		Island.Press(KeyCode.M);
 		UnityHost.Run(2f);
 		Assert.True(bandit.hp <= 0);
 		Assert.Equal(30f, PlayerHealth.exp);

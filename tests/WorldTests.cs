@@ -8,8 +8,6 @@ public class WorldTests
 	static Transform Find(string name) { return Island.Find(name).transform; }
 	static Transform Player { get { return GameObject.FindGameObjectWithTag("Player").transform; } }
 	static Vector2 XZ(Vector3 v) { return new Vector2(v.x, v.z); }
-	static void Press(KeyCode key) { UnityHost.SetKey(key, true); UnityHost.Step(); UnityHost.SetKey(key, false); UnityHost.Step(); }
-
 	[Fact]
 	public void HousesDockAndBoatHousePlaceThemselvesAndTheStoryUnlocksHouses()
 	{
@@ -105,9 +103,9 @@ public class WorldTests
 		NPC[] captives = { IslandScene.Captive(held), IslandScene.Captive(held) };
 
 		// Axe selected and drawn, the player fells every tent.
-		Press(KeyCode.Z);
+		Island.Press(KeyCode.Z);
 		UnityHost.Run(0.3f);
-		Press(KeyCode.M);
+		Island.Press(KeyCode.M);
 		UnityHost.Run(0.8f);
 		foreach (EnemyTent tent in camps.GetComponentsInChildren<EnemyTent>())
 		{
@@ -118,7 +116,7 @@ public class WorldTests
 			Player.rotation = Quaternion.LookRotation(toTent);
 			for (int i = 0; i < 20 && tent.hp > 0; i++)
 			{
-				Press(KeyCode.M);
+				Island.Press(KeyCode.M);
 				UnityHost.Run(1f);
 			}
 			Assert.True(tent.hp <= 0);
