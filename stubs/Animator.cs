@@ -181,18 +181,4 @@ namespace UnityEngine
 			if (playing == null) playing = animation;
 		}
 	}
-
-	public static partial class UnityHost
-	{
-		/// <summary>
-		/// Gives an animator a state of its controller (or changes one): its tag, and its length in
-		/// seconds after which it returns to the state tagged "idle" (the first state when none is);
-		/// a length of 0 or less keeps the state until a trigger leaves it. The shown objects (as a
-		/// clip's active curve would, e.g. a weapon's hitbox in a swing) are active only in this state.
-		/// </summary>
-		public static void SetAnimatorState(Animator animator, string state, string tag, float length, params GameObject[] shown)
-		{
-			animator.SetState(state, tag, length, shown);
-		}
-	}
 }

@@ -82,15 +82,3 @@ namespace Fungus
 		}
 	}
 }
-
-namespace UnityEngine
-{
-	public static partial class UnityHost
-	{
-		/// <summary>Registers what the flowchart's block of that name does when executed.</summary>
-		public static void SetBlock(Fungus.Flowchart flowchart, string blockName, System.Action run)
-		{
-			flowchart.SetBlock(blockName, run);
-		}
-	}
-}

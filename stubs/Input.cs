@@ -121,23 +121,4 @@ namespace UnityEngine
 			EndStep();
 		}
 	}
-
-	public static partial class UnityHost
-	{
-		/// <summary>Holds (true) or releases (false) a key; GetKeyDown/GetKeyUp see the change for the next step.</summary>
-		public static void SetKey(KeyCode key, bool held) { Input.SetKey(key, held); }
-
-		/// <summary>Holds or releases a virtual button such as "Jump"; GetButtonDown sees a press for the next step.</summary>
-		public static void SetButton(string name, bool held) { Input.SetButton(name, held); }
-
-		/// <summary>Sets an axis ("Horizontal", "Vertical", "Mouse X", "Mouse Y", "Mouse ScrollWheel"); it keeps the value until set again.</summary>
-		public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
-
-		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
-
-		public static void SetMouseButton(int button, bool held) { Input.SetMouseButton(button, held); }
-
-		/// <summary>The touches now on the screen; none given means no touch.</summary>
-		public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
-	}
 }

@@ -80,14 +80,4 @@ namespace UnityEngine
 			return !float.IsNegativeInfinity(ground);
 		}
 	}
-
-	public static partial class UnityHost
-	{
-		/// <summary>Gives a terrain its surface: the height above the terrain's position at a world x, z.
-		/// Without it the terrain is flat at its position.</summary>
-		public static void SetTerrainHeight(Terrain t, Func<float, float, float> heightAtWorldXZ)
-		{
-			t.heightAt = heightAtWorldXZ;
-		}
-	}
 }

@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public static partial class UnityHost
+	public static class UnityHost
 	{
 		internal sealed class PendingInvoke
 		{
@@ -111,6 +111,46 @@ namespace UnityEngine
 			Physics.ResetState();
 			Random.ResetState();
 			Screen.Reset();
+		}
+
+		/// <summary>Holds (true) or releases (false) a key; GetKeyDown/GetKeyUp see the change for the next step.</summary>
+		public static void SetKey(KeyCode key, bool held) { Input.SetKey(key, held); }
+
+		/// <summary>Holds or releases a virtual button such as "Jump"; GetButtonDown sees a press for the next step.</summary>
+		public static void SetButton(string name, bool held) { Input.SetButton(name, held); }
+
+		/// <summary>Sets an axis ("Horizontal", "Vertical", "Mouse X", "Mouse Y", "Mouse ScrollWheel"); it keeps the value until set again.</summary>
+		public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
+
+		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
+
+		public static void SetMouseButton(int button, bool held) { Input.SetMouseButton(button, held); }
+
+		/// <summary>The touches now on the screen; none given means no touch.</summary>
+		public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
+
+		/// <summary>
+		/// Gives an animator a state of its controller (or changes one): its tag, and its length in
+		/// seconds after which it returns to the state tagged "idle" (the first state when none is);
+		/// a length of 0 or less keeps the state until a trigger leaves it. The shown objects (as a
+		/// clip's active curve would, e.g. a weapon's hitbox in a swing) are active only in this state.
+		/// </summary>
+		public static void SetAnimatorState(Animator animator, string state, string tag, float length, params GameObject[] shown)
+		{
+			animator.SetState(state, tag, length, shown);
+		}
+
+		/// <summary>Gives a terrain its surface: the height above the terrain's position at a world x, z.
+		/// Without it the terrain is flat at its position.</summary>
+		public static void SetTerrainHeight(Terrain t, Func<float, float, float> heightAtWorldXZ)
+		{
+			t.heightAt = heightAtWorldXZ;
+		}
+
+		/// <summary>Registers what the flowchart's block of that name does when executed.</summary>
+		public static void SetBlock(Fungus.Flowchart flowchart, string blockName, System.Action run)
+		{
+			flowchart.SetBlock(blockName, run);
 		}
 
 		/// <summary>Every live GameObject of the scene, active or not.</summary>
