@@ -19,18 +19,14 @@ public static partial class IslandScene
 	}
 
 	/// <summary>
-	/// PlayerRBController on a player moved by its Rigidbody alone (no CharacterController, free to
-	/// move, with gravity), and the touch pad's TouchTPController that it switches off for the keyboard.
+	/// PlayerRBController in place of the player's own controller (it frees the Rigidbody itself), and
+	/// the touch pad's TouchTPController that it switches off for the keyboard.
 	/// </summary>
 	public static void RigidbodyController()
 	{
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
 		Add<TouchTPController>(GameObject.Find("PlayerTouchPad"));
 		player.GetComponent<PlayerTPController>().enabled = false;
-		player.GetComponent<CharacterController>().enabled = false;
-		Rigidbody rb = player.GetComponent<Rigidbody>();
-		rb.constraints = RigidbodyConstraints.FreezeRotation;
-		rb.useGravity = true;
 		Add<PlayerRBController>(player);
 	}
 }

@@ -1128,9 +1128,6 @@ public static partial class IslandScene
 		NPCInOrOut inOrOut = Add<NPCInOrOut>(house);
 		inOrOut.npc = npc;
 		inOrOut.flowchart = flowchart;
-		// The villager starts inside (hidden until the player comes near): sent out while the
-		// player is away, Out would look for its NPCRange on a hidden villager.
-		inOrOut.mode = 0;
 	}
 
 	// ---------------------------------------------------------------- player

@@ -168,6 +168,7 @@ public class MapController : MonoBehaviour
 
         // Centres the map on the player and keeps the camera's own height.
         mapCamObject.transform.position = new Vector3(player.transform.position.x, mapCamObject.transform.position.y, player.transform.position.z);
+        UpdatePins();
 
         // With baking, one frame goes into a texture and the live map camera renders nothing (mask
         // 0); without baking it draws the Terrain layer live.

@@ -138,7 +138,7 @@ public class NPCInOrOut : MonoBehaviour {
 		NPCWorldSpace (false);
 		nonNav.NPCControl (true);
 		npc.transform.position = transform.Find ("FrontPosition").position;
-		npc.GetComponentInChildren<NPCRange> ().startPosition = npc.transform.position;
+		npc.GetComponent<NPCRange> ().startPosition = npc.transform.position;
 		flowchart.SetFloatVariable ("Var", 1);
 		npc.behaviour = Behaviour.Walking;
 	}

@@ -208,7 +208,7 @@ public class PlayerBoat : MonoBehaviour
 
 	public void Sailing(bool b)
 	{
-		sailing = b;
+		sailing = b && !anim.GetBool("swim");
 
 		// While swimming, a request to board runs the leaving branch instead.
 		if(sailing && !anim.GetBool("swim"))

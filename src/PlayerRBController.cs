@@ -41,7 +41,13 @@ public class PlayerRBController : MonoBehaviour {
       Player p = GetComponent<Player>();
       
       // PlayerTouchPad must hold a TouchTPController in keyboard mode, or this line throws.
-      if(p.keyboard) GameObject.Find("PlayerTouchPad").GetComponent<TouchTPController>().enabled = false;
+      if(p.keyboard) {
+         GameObject.Find("PlayerTouchPad").GetComponent<TouchTPController>().enabled = false;
+         // Player.Awake freezes the Rigidbody for the CharacterController; these forces need it free.
+         rb.constraints = RigidbodyConstraints.FreezeRotation;
+         rb.useGravity = true;
+         GetComponent<CharacterController>().enabled = false;
+      }
       else this.enabled = false;
       
       walkSpeed = GetComponent<Player>().walkSpeed;

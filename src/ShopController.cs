@@ -72,6 +72,7 @@ public class ShopController : MonoBehaviour
 
         // Same left shift as the sell panel; CloseShop puts it back at 0.
         leftPanel.transform.localPosition = new Vector2(-175, 0);
+        goldText.text = InventoryController.golds.ToString() + " Golds";
         Clear();
         uiAudio.Open();
     }

@@ -266,8 +266,7 @@ public class TouchTPController : MonoBehaviour,IPointerDownHandler,IDragHandler,
 		else if(!Player.underWater && anim.GetBool("swim"))
 		{
 			walkSpeed = defaultSpeed;
-			// Leaving water sets jump speed to 10, not the field's starting 8.
-			jumpSpeed = 10;
+			jumpSpeed = 8;
 			gravity = 25;
 			anim.SetBool("swim", false);
 		}

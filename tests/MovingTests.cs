@@ -129,7 +129,19 @@ public class MovingTests
 		pad.GetComponent<IPointerUpHandler>().OnPointerUp(e);
 		Assert.Equal(3.5f, Vector3.Dot(player.position - p, ahead), 1);
 		PointerDown jump = Island.Find("JumpButton").GetComponent<PointerDown>();
-		Assert.True(Jump(() => jump.OnPointerDown(e), () => jump.OnPointerUp(e)) > 1f);
+		float height = Jump(() => jump.OnPointerDown(e), () => jump.OnPointerUp(e));
+		Assert.True(height > 1f);
+		if (thirdPerson)
+		{
+			// A swim and back: the next touch jump is as high as the first.
+			Vector3 home = player.position;
+			player.position = IslandScene.Center + new Vector3(0, IslandScene.WaterHeight, -445); // out at sea
+			UnityHost.Run(1f);
+			Assert.True(Player.underWater);
+			player.position = home;
+			UnityHost.Run(1f);
+			Assert.Equal(height, Jump(() => jump.OnPointerDown(e), () => jump.OnPointerUp(e)), 2);
+		}
 		if (thirdPerson)
 		{
 			PlayerHealth.hp = 0; // death stops the touch pad

@@ -109,6 +109,8 @@ public class StoryTests
 		Assert.True(UI("MapUI").activeSelf);
 		Assert.False(hud.enabled);
 		Assert.Equal(PlayerT().position.x, GameObject.Find("MapCamera").transform.position.x, 2);
+		Vector3 pinned = GameObject.Find("MapCamera").GetComponent<Camera>().WorldToScreenPoint(map.list[0].position);
+		Assert.Equal(pinned.x, UI("MapUI/Pins").transform.GetChild(0).position.x, 1);
 
 		Transform spot = new GameObject("Spot").transform;
 		map.AddPin(spot, "Spot", string.Empty);
@@ -223,6 +225,12 @@ public class StoryTests
 		boat.Sailing(false);
 		Assert.Null(player.parent);
 		Assert.False(UI("BoatUI").GetComponent<Canvas>().enabled);
+		player.position = IslandScene.Center + new Vector3(0, IslandScene.WaterHeight, -445); // out at sea
+		UnityHost.Run(1f);
+		Assert.True(player.GetComponent<Animator>().GetBool("swim"));
+		boat.Sailing(true); // boarding while swimming is refused
+		Assert.False(PlayerBoat.sailing);
+		Assert.Null(player.parent);
 
 		boat.voyageableIslands.AddRange(new[] { "North", string.Empty, "East" });
 		boat.SetVoyageableIslands();

@@ -124,6 +124,7 @@ public class TradingTests
 		InventoryController.golds = 120;
 		Visit("Blacksmith");
 		ShopController shop = uis.GetComponent<ShopController>();
+		Assert.Equal("120 Golds", shop.goldText.text);
 		Transform axe = shop.content.transform.GetChild(0);
 		Assert.Equal("Axe", Name(axe));
 		Assert.Equal("100G", axe.Find("Price").GetComponent<Text>().text);

@@ -57,6 +57,7 @@ public class VillagerTests
 		houses.GetComponent<HouseManager>().SetActivity("Alchemy", 2);
 		Transform house = houses.Find("Alchemy");
 		NPC villager = house.GetComponent<NPCInOrOut>().npc;
+		house.GetComponent<NPCInOrOut>().goToPlayerHome = false; // a trip to the player's home leaves the house's area
 		UnityHost.Run(1f);
 		Assert.False(villager.gameObject.activeSelf);
 
