@@ -1321,7 +1321,7 @@ public static partial class IslandScene
 		flowchart.SetFloatVariable("Var", 0);
 		flowchart.SetIntegerVariable("camps", 0);
 		flowchart.SetIntegerVariable("invasions", 0);
-		GameObject chest = Obj("RewardedChest", bird.transform, typeof(BoxCollider), typeof(MeshRenderer));
+		GameObject chest = Obj("RewardedChest", bird.transform, typeof(BoxCollider), typeof(MeshRenderer), typeof(Rigidbody));
 		Box(chest, new Vector3(1.5f, 1.5f, 1.5f), new Vector3(0, 0.75f, 0), true);
 		TreasureChest treasure = Add<TreasureChest>(chest);
 		treasure.itemNames = new[] { "Apple" };

@@ -63,8 +63,11 @@ public class EnemyCamp : MonoBehaviour
 
 		hits.CenterTextUI ("Destroyed Enemy Camp", string.Empty);
 
-		manager.destroyedCamps++;
-		manager.SetIntsToBirdFriend ();
+		// Only a goblin camp counts itself; EnemyCampManager's levels count their spawners' children.
+		if (manager != null) {
+			manager.destroyedCamps++;
+			manager.SetIntsToBirdFriend ();
+		}
 
 		
 		// Camp object is removed 10 seconds after destruction.

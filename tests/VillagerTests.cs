@@ -82,11 +82,14 @@ public class VillagerTests
 		BirdFriend bird = GameObject.FindGameObjectWithTag("birdFriend").GetComponent<BirdFriend>();
 		Assert.True(GameObject.Find("UIs").GetComponent<MapController>().GetPinExists(bird.transform));
 
+		Transform b = bird.transform;
+		for (int i = 0; i < 1000 && b.position.y < Terrain.activeTerrain.SampleHeight(b.position) + 1; i++) UnityHost.Step(); // it takes off
 		bird.DropChest(3);
-		UnityHost.Step();
+		UnityHost.Run(2f); // the chest falls to the ground
 		TreasureChest chest = GameObject.Find("RewardedChest(Clone)").GetComponent<TreasureChest>();
 		Assert.Equal(3, chest.level);
-		Teleport(chest.transform.position);
+		Vector3 beside = chest.transform.position + chest.transform.right;
+		Teleport(new Vector3(beside.x, Terrain.activeTerrain.SampleHeight(beside), beside.z));
 		UnityHost.Run(0.2f);
 		UnityHost.SetButton("Jump", true);
 		UnityHost.Step();

@@ -8,6 +8,29 @@ public class WorldTests
 	static Transform Find(string name) { return Island.Find(name).transform; }
 	static Transform Player { get { return GameObject.FindGameObjectWithTag("Player").transform; } }
 	static Vector2 XZ(Vector3 v) { return new Vector2(v.x, v.z); }
+	/// <summary>Axe selected and drawn, the player fells every tent of the camps.</summary>
+	static void FellTents(Transform camps)
+	{
+		Island.Press(KeyCode.Z);
+		UnityHost.Run(0.3f);
+		Island.Press(KeyCode.M);
+		UnityHost.Run(0.8f);
+		foreach (EnemyTent tent in camps.GetComponentsInChildren<EnemyTent>())
+		{
+			Vector3 toTent = tent.transform.position - tent.transform.parent.position;
+			toTent.y = 0;
+			Vector3 p = tent.transform.position - toTent.normalized * 2;
+			Player.position = new Vector3(p.x, Terrain.activeTerrain.SampleHeight(p), p.z);
+			Player.rotation = Quaternion.LookRotation(toTent);
+			for (int i = 0; i < 20 && tent.hp > 0; i++)
+			{
+				Island.Press(KeyCode.M);
+				UnityHost.Run(1f);
+			}
+			Assert.True(tent.hp <= 0);
+		}
+	}
+
 	[Fact]
 	public void HousesDockAndBoatHousePlaceThemselvesAndTheStoryUnlocksHouses()
 	{
@@ -93,6 +116,7 @@ public class WorldTests
 		Island.Start();
 		Transform camps = Find("GoblinCampSpawner");
 		GoblinCampManager manager = camps.GetComponent<GoblinCampManager>();
+		Find("GoblinFieldSpawner").gameObject.SetActive(false); // the invasion's field goblins would kill the busy player
 		// The bird's flowchart starts the invasion.
 		manager.StartEnemyInvasion();
 		UnityHost.Run(1f);
@@ -102,30 +126,12 @@ public class WorldTests
 		Transform held = camps.GetChild(1).GetComponentInChildren<EnemyTent>().transform;
 		NPC[] captives = { IslandScene.Captive(held), IslandScene.Captive(held) };
 
-		// Axe selected and drawn, the player fells every tent.
-		Island.Press(KeyCode.Z);
-		UnityHost.Run(0.3f);
-		Island.Press(KeyCode.M);
-		UnityHost.Run(0.8f);
-		foreach (EnemyTent tent in camps.GetComponentsInChildren<EnemyTent>())
-		{
-			Vector3 toTent = tent.transform.position - tent.transform.parent.position;
-			toTent.y = 0;
-			Vector3 p = tent.transform.position - toTent.normalized * 2;
-			Player.position = new Vector3(p.x, Terrain.activeTerrain.SampleHeight(p), p.z);
-			Player.rotation = Quaternion.LookRotation(toTent);
-			for (int i = 0; i < 20 && tent.hp > 0; i++)
-			{
-				Island.Press(KeyCode.M);
-				UnityHost.Run(1f);
-			}
-			Assert.True(tent.hp <= 0);
-		}
+		FellTents(camps);
 		// Fallen tents go after 5 s; each camp looks for its tents every 3 s.
 		UnityHost.Run(9f);
 		Assert.Equal(2, manager.destroyedCamps);
 		Assert.Equal(2, Find("BirdFriend").GetComponentInChildren<Flowchart>().GetIntegerVariable("camps"));
-		Assert.All(captives, c => Assert.True(c.transform.parent == null && c.GetComponent<OutOfPlayer>().enabled));
+		Assert.All(captives, c => Assert.True(c.transform.parent == null && c.GetComponent<OutOfPlayer>().enabled && c.GetComponent<NPCHealth>().hp > 0));
 
 		// The camps are gone 10 s later: the invasion is clear and waits for the bird, whose flowchart ends it.
 		UnityHost.Run(10f);
@@ -134,6 +140,31 @@ public class WorldTests
 		manager.EndEnemyInvasion();
 		Assert.False(manager.invasion);
 		Assert.Equal(1, manager.clearedInvasions);
+		Island.NoExceptions();
+	}
+
+	[Fact]
+	public void ALevelledInvasionClearsWhenItsCampFallsAndTheBirdEndsIt()
+	{
+		Island.Start();
+		EnemyCampManager manager = IslandScene.CampLevels();
+		UnityHost.Step();
+		manager.ActivateLevel(0); // as the bird's flowchart would
+		UnityHost.Run(1f);
+		Transform level = manager.transform.GetChild(0);
+		Assert.Equal(1, level.childCount);
+		Assert.Equal(3, level.GetComponentsInChildren<EnemyTent>().Length);
+		Assert.True(Find("UIs").GetComponent<MapController>().GetPinExists(level.GetChild(0)));
+
+		FellTents(level);
+		// Fallen tents go after 5 s, the camp looks for them every 3 s and is removed 10 s later.
+		UnityHost.Run(20f);
+		Assert.Equal(0, level.childCount);
+		Assert.True(manager.waitForBird);
+		Assert.True(Find("BirdFriend").GetComponent<BirdFriend>().chase);
+		manager.ClearEnemyInvasion();
+		Assert.False(manager.invasion);
+		Assert.False(level.gameObject.activeSelf);
 		Island.NoExceptions();
 	}
 }
