@@ -211,7 +211,7 @@ public class PlayerBoat : MonoBehaviour
 		sailing = b && !anim.GetBool("swim");
 
 		// While swimming, a request to board runs the leaving branch instead.
-		if(sailing && !anim.GetBool("swim"))
+		if(sailing)
 		{
 			mainCameraTP.SetTarget(transform, 20, 1.5f);
 			

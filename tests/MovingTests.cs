@@ -141,9 +141,7 @@ public class MovingTests
 			player.position = home;
 			UnityHost.Run(1f);
 			Assert.Equal(height, Jump(() => jump.OnPointerDown(e), () => jump.OnPointerUp(e)), 2);
-		}
-		if (thirdPerson)
-		{
+
 			PlayerHealth.hp = 0; // death stops the touch pad
 			UnityHost.Step();
 			Assert.False(pad.GetComponent<TouchTPController>().enabled);
