@@ -224,7 +224,7 @@ public class EnemyGolem : MonoBehaviour
 
                         }
 
-                        else if (timer > 1)
+                        else if (timer > 1 && dist >= 3)
 
                         {
 

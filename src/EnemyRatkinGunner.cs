@@ -135,6 +135,7 @@ public class EnemyRatkinGunner : MonoBehaviour
                 {
                     stroll = true;
                     timer = 0;
+                    StopCoroutine ("StartToChase");
                     StartCoroutine ("StartToStroll");
                 }
                 else
@@ -157,7 +158,7 @@ public class EnemyRatkinGunner : MonoBehaviour
                 }
                 else
                 {
-                    if (timer > 1)
+                    if (timer > 1 && dist >= 12)
                     {
                         timer = 0;
                         SetPlayerPosition ();

@@ -112,6 +112,7 @@ public class EnemyRatkinSlave : MonoBehaviour
                 {
                     stroll = true;
                     timer = 0;
+                    StopCoroutine ("StartToChase");
                     StartCoroutine ("StartToStroll");
                 }
                 else

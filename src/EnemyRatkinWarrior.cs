@@ -93,6 +93,7 @@ public class EnemyRatkinWarrior : MonoBehaviour
 				{
 					stroll = true;
 					timer = 0.0f;
+					StopCoroutine("StartToChase");
 					StartCoroutine("StartToStroll");
 				}
 				else if (timer > 1.0f)

@@ -203,7 +203,7 @@ public class Rock : MonoBehaviour
 			Damaged(PlayerAttack.value);
 		}
 
-		if (other.tag == "bomb" && timer > 0.5f)
+		if (other.tag == "bomb" && timer > 0.5f && hp > 0)
 		{
 			timer = 0;
 			hits.BombDamaged(transform.TransformPoint(0f, 1f, 0f));

@@ -89,6 +89,9 @@ public class GatheringTests
 
 		UnityHost.Run(2f);
 		Assert.True(go.transform.eulerAngles.x > 30);
+		Island.Find("Hits").GetComponent<Hits>().Bomb(go.transform.position + Vector3.up, Quaternion.identity);
+		UnityHost.Step();
+		Assert.Equal(5, PlayerHealth.exp);
 		Walk(0.5f);
 		Assert.Equal(3, Number("Wood"));
 		Assert.Equal(2, Number("Leaves"));
