@@ -84,7 +84,7 @@ public class CraftListController : MonoBehaviour {
         }
         else
         {
-            craftList.SetActive(true);
+            craftList.SetActive(false);
             ic.OpenInventory();
         }
         uiAudio.Cancel ();
@@ -96,6 +96,8 @@ public class CraftListController : MonoBehaviour {
         for (int i = 0; i < content.transform.childCount; i++) {
             Destroy (content.transform.GetChild (i).gameObject);
         }
+        // A ClickItemButton still in its flash would index the emptied list, so it is dropped.
+        StopCoroutine ("ClickItemButton");
         itemButtons.Clear ();
     }
 

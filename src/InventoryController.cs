@@ -461,7 +461,8 @@ public class InventoryController : MonoBehaviour
             {
                 for (int i = 0; i < outsideButtons.transform.childCount; i++)
                 {
-                    if (outsideButtons.transform.GetChild(i).childCount == 0)
+                    // While the inventory is open the quick items sit in the inside slot of the same index.
+                    if (outsideButtons.transform.GetChild(i).childCount == 0 && insideButtons.transform.GetChild(i).childCount == 0)
                     {
                         GameObject go = FindInvisibleItem(name);
                         item = Instantiate(go, outsideButtons.transform.GetChild(i));

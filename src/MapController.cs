@@ -211,7 +211,7 @@ public class MapController : MonoBehaviour
         mainCamera.enabled = true;
         mainCamera.GetComponent<AudioListener>().enabled = true;
 
-        // Reset so the next open bakes a fresh snapshot; each bake creates a new RenderTexture.
+        // Reset so the next open bakes a fresh snapshot; each bake replaces the RenderTexture.
         baked = false;
         opened = false;
     }
@@ -222,6 +222,7 @@ public class MapController : MonoBehaviour
         texCamera.enabled = true;
         texCamera.rect = Rect.MinMaxRect(0, 0, Screen.width, Screen.height);
 
+        Destroy(renderTexture);
         renderTexture = new RenderTexture(Screen.width, Screen.height, 1);
 
         texCamera.targetTexture = renderTexture;
@@ -278,12 +279,13 @@ public class MapController : MonoBehaviour
         int n = list.IndexOf(t);
         if(n > -1)
         {
-            // The list entry is removed at once but Destroy is delayed, so until the frame ends
-            // the child indexes are one ahead of the list.
+            // Destroy is delayed to the frame's end, so the pin also leaves pins at once and the
+            // child indexes keep matching the list.
             list.Remove(t);
             if (n < pins.transform.childCount)
             {
                 GameObject pin = pins.transform.GetChild(n).gameObject;
+                pin.transform.SetParent(null);
                 Destroy(pin);
             }
         }

@@ -96,6 +96,8 @@ public class ShopController : MonoBehaviour
             // loop and every child is reached.
             Destroy(content.transform.GetChild(i).gameObject);
         }
+        // A Buy still in its flash would index the emptied list, so the pending buy is dropped.
+        StopCoroutine("Buy");
         itemButtons.Clear();
     }
 

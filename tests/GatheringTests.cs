@@ -163,6 +163,11 @@ public class GatheringTests
 		Assert.False(ic.AddItemWithText("Iron", 1));
 		Assert.True(Shown("Inventory Full..."));
 		Assert.Null(ic.FindVisibleItem("Iron"));
+		// With the inventory open the quick items sit inside, and their outside slots stay taken.
+		Island.Tap(Island.Find("OpenInventory"));
+		Assert.False(ic.AddItem("Iron", 1));
+		Island.Tap(Island.Find("CloseInventory"));
+		Assert.Equal(1, ic.outsideButtons.transform.GetChild(0).childCount);
 		Assert.True(ic.AddItemWithText("Gold", 50));
 		Assert.Equal(50, InventoryController.golds);
 		Island.NoExceptions();

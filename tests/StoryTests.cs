@@ -118,9 +118,23 @@ public class StoryTests
 		map.RemovePin(spot);
 		UnityHost.Step();
 		Assert.False(map.GetPinExistsByName("Spot"));
+		// Two pins removed in one step both go.
+		Transform a = new GameObject("A").transform, b = new GameObject("B").transform;
+		map.AddPin(a, "A", string.Empty);
+		map.AddPin(b, "B", string.Empty);
+		map.RemovePin(a);
+		map.RemovePin(b);
+		UnityHost.Step();
+		Assert.False(map.GetPinExistsByName("A") || map.GetPinExistsByName("B"));
+		Texture baked = UI("MapUI/RawImage").GetComponent<RawImage>().texture;
+		Assert.NotNull(baked);
 		Island.Tap(UI("MapUI/CloseMap"));
 		Assert.False(UI("MapUI").activeSelf);
 		Assert.True(hud.enabled);
+		// A second open bakes a new texture and frees the first.
+		Island.Tap(UI("PlayerUI/OpenMap"));
+		Assert.True(baked == null);
+		Island.Tap(UI("MapUI/CloseMap"));
 
 		GameObject miniMap = UI("PlayerUI/MiniMap");
 		Camera miniCamera = GameObject.Find("MiniMapCamera").GetComponent<Camera>();
