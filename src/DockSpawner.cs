@@ -183,11 +183,19 @@ public class DockSpawner : MonoBehaviour
 
 
 	/// <summary>
-	/// Rebuilds every saved dock from the prefab, then clears the pending string so loading happens
-	/// once.
+	/// Rebuilds every saved dock from the prefab in place of the docks spawned so far, marks the
+	/// placement done, then clears the pending string so loading happens once.
 	/// </summary>
 	public void LoadFromJson(string json)
 	{
+		standby = 0;
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			mc.RemovePin (transform.GetChild (i));
+			Destroy (transform.GetChild (i).gameObject);
+		}
+		list = new List<GameObject> ();
+		angles = new List<float> ();
 
 		DockSpawnerData data = JsonUtility.FromJson<DockSpawnerData> (json);
 
@@ -195,6 +203,7 @@ public class DockSpawner : MonoBehaviour
 		{
 			GameObject d = Instantiate (dock, data.positions[i], Quaternion.Euler(data.rotations[i]), transform );
 			d.name = data.names [i];
+			firstDock = d.transform.TransformPoint (0, 0, 15);
 
 			d.SetActive (true);
 			mc.AddPin (d.transform, string.Empty ,"Dock");

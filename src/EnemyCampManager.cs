@@ -223,7 +223,8 @@ public class EnemyCampManager : MonoBehaviour
 		waitForBird = ecd.waitForBird;
 
 		if (invasion) {
-			EnemyCampSpawner[] ss = transform.GetChild (level).GetComponentsInChildren<EnemyCampSpawner> ();
+			// Start left every level inactive; ActivateLevel follows the load.
+			EnemyCampSpawner[] ss = transform.GetChild (level).GetComponentsInChildren<EnemyCampSpawner> (true);
 
 			for (int i = 0; i < ss.Length; i++)
 			{

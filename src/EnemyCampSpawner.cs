@@ -135,13 +135,14 @@ public class EnemyCampSpawner : MonoBehaviour {
     }
 
     /// <summary>
-    /// The saved position and the terrain snap run after a 0.3 s wait; positions[0] is consumed, so
-    /// camps and positions pair up in spawn order.
+    /// positions[0] is taken at once, so camps and positions pair up in spawn order; the move and
+    /// the terrain snap run after a 0.3 s wait.
     /// </summary>
     IEnumerator LoadPosition(GameObject go) {
-        yield return new WaitForSeconds(0.3f);
-        go.transform.position = positions[0];
+        Vector3 position = positions[0];
         positions.RemoveAt(0);
+        yield return new WaitForSeconds(0.3f);
+        go.transform.position = position;
 
         // Tents
         for (int i = 0; i < go.transform.childCount; i++) {

@@ -172,6 +172,8 @@ public class GoblinCampSpawner : MonoBehaviour {
         data.clearedInvasions = manager.clearedInvasions;
         data.standby = standby;
         data.countLimit = countLimit;
+        data.numTents = numTents;
+        data.activeTents = activeTents;
 
         // Camp positions are saved only during an invasion; otherwise the list stays empty.
         if(manager.invasion) {
@@ -197,6 +199,12 @@ public class GoblinCampSpawner : MonoBehaviour {
         manager.SetIntsToBirdFriend();
         standby = data.standby;
         countLimit = data.countLimit;
+        // Saves made before the tents were saved hold no tent count: the scene's tents stay.
+        if (data.numTents > 0) {
+            numTents = data.numTents;
+            circleRadius = numTents + 2;
+            activeTents = data.activeTents;
+        }
 
         if (manager.invasion && data.positions.Count > 0) {
             for(int i=0; i<transform.childCount; i++) {

@@ -14,5 +14,7 @@ public class GoblinSpawnerData
 	public int clearedInvasions;
 	public int standby;
 	public int countLimit;
+	public int numTents;
+	public bool[] activeTents;
 	public List<Vector3> positions = new List<Vector3>();
 }

@@ -99,14 +99,25 @@ public class WorldTests
 		GoblinCampSpawner.jsonData = saved[3];
 		UnityHost.Run(1f);
 
-		foreach (int i in new[] { 0, 2, 3 })
+		foreach (int i in new[] { 0, 1, 2, 3 })
 		{
 			Transform s = Find(spawners[i].name);
 			Assert.Equal(placed[i].Length, s.childCount);
 			for (int c = 0; c < placed[i].Length; c++) Assert.True(Vector3.Distance(placed[i][c], s.GetChild(c).position) < 0.01f);
 		}
-		// A loaded dock is rebuilt beside the one in place.
-		Assert.Contains(spawners[1].Cast<Transform>(), d => Vector3.Distance(d.position, placed[1][0]) < 0.01f);
+		Island.NoExceptions();
+
+		// Loaded into a new game before its dock is placed, the saved dock stays the only one, the
+		// boat house is placed by it, and the invasion's camps get their tents back on the ring.
+		Island.Start();
+		DockSpawner.jsonData = saved[1];
+		GoblinCampSpawner.jsonData = saved[3];
+		UnityHost.Run(5f);
+		Transform docks = Find("DockSpawner");
+		Assert.Equal(1, docks.childCount);
+		Assert.True(Vector3.Distance(placed[1][0], docks.GetChild(0).position) < 0.01f);
+		Assert.Equal(1, Find("BoatHouseSpawner").childCount);
+		Assert.All(Find("GoblinCampSpawner").GetComponentsInChildren<EnemyTent>(), t => Assert.Equal(5, Vector2.Distance(XZ(t.transform.position), XZ(t.transform.parent.position)), 2));
 		Island.NoExceptions();
 	}
 
@@ -165,6 +176,25 @@ public class WorldTests
 		manager.ClearEnemyInvasion();
 		Assert.False(manager.invasion);
 		Assert.False(level.gameObject.activeSelf);
+		Island.NoExceptions();
+
+		// Saved as level 1 begins (one camp up, one to come) and loaded into a new game: the camp
+		// is back in place and both camps have pins.
+		manager.ActivateLevel(1);
+		UnityHost.Run(0.15f);
+		level = manager.transform.GetChild(1);
+		Assert.Equal(1, level.childCount);
+		Vector3 camp = level.GetChild(0).position;
+		string json = manager.SaveToJson();
+		Island.Start();
+		manager = IslandScene.CampLevels();
+		UnityHost.Step();
+		EnemyCampManager.jsonData = json;
+		UnityHost.Run(1f);
+		level = manager.transform.GetChild(1);
+		Assert.Equal(2, level.childCount);
+		Assert.True(Vector3.Distance(camp, level.GetChild(0).position) < 0.01f);
+		Assert.All(level.Cast<Transform>(), c => Assert.True(Find("UIs").GetComponent<MapController>().GetPinExists(c)));
 		Island.NoExceptions();
 	}
 }
