@@ -195,8 +195,8 @@ public class HouseSpawner : MonoBehaviour {
     }
 
     /// <summary>
-    /// Static so it can be set before this component exists. Non-empty triggers a restore on the
-    /// next FixedUpdate.
+    /// Static so GameManager.LoadData can set it without a reference, a second after Start has
+    /// cleared it. Non-empty triggers a restore on the next FixedUpdate.
     /// </summary>
     public static string jsonData = string.Empty;
 

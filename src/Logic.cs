@@ -232,11 +232,11 @@ public class SaveGameController : MonoBehaviour
 
                 BinaryFormatter bf = new BinaryFormatter();
                 bf.Binder = new SaveDataBinder();
-                FileStream file = File.Open(files[i], FileMode.Open);
-
-                PlayerData data = (PlayerData)bf.Deserialize(file);
-
-                file.Close();
+                PlayerData data;
+                using (FileStream file = File.Open(files[i], FileMode.Open))
+                {
+                    data = (PlayerData)bf.Deserialize(file);
+                }
 
                 GameObject panel = Instantiate(saveDataPanel, content);
 
@@ -507,9 +507,10 @@ public class SaveGameController : MonoBehaviour
 
         BinaryFormatter bf = new BinaryFormatter();
         bf.Binder = new SaveDataBinder();
-        FileStream file = File.Open(saves[index], FileMode.Open);
-        GameManager.data = (PlayerData)bf.Deserialize(file);
-        file.Close();
+        using (FileStream file = File.Open(saves[index], FileMode.Open))
+        {
+            GameManager.data = (PlayerData)bf.Deserialize(file);
+        }
 
         GameManager.loadGame = true;
         currentIndex = index;

@@ -11,7 +11,7 @@ public class SpawnerManager : MonoBehaviour {
     private GameObject animalSpawner;
     private GameObject wolfSpawner;
     private GameObject goblinSpawner;
-    private bool active;
+    private bool active = true;
 
     private void Start() {
         playerUI = GameObject.Find("PlayerUI").GetComponent<Canvas>();
@@ -21,8 +21,8 @@ public class SpawnerManager : MonoBehaviour {
     }
 
     private void FixedUpdate() {
-        // With hp at 0 or below, hiding the UI leaves spawners running. active starts false, so
-        // the first step with the UI enabled turns them on.
+        // With hp at 0 or below, hiding the UI leaves spawners running. active starts true, as the
+        // spawners are found active, so the first step with the UI disabled turns them off.
         if (!playerUI.enabled && active && PlayerHealth.hp > 0) {
             ActivateEnemySpawners(false);
         }
