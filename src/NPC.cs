@@ -27,6 +27,7 @@ public class NPC : MonoBehaviour
 	private float distTimer;
 	private bool moving;
 	private bool onPlayerStay;
+	private float notMoveUntil;				// NotMoveの終了時刻
 	public bool swim = true;				// 水中回避ON/OFF
 	private float waterHeight = 49.5f;		// 水中の高さ
 	private NPCHealth health;
@@ -360,12 +361,13 @@ public class NPC : MonoBehaviour
 	 */
 	public void NotMove (float sec) 
 	{
+		notMoveUntil = Time.time + sec;
 		StartCoroutine ("Stop", sec);
 	}
 
 	/// <summary>
-	/// Pauses the agent for f seconds. past is taken but never used; Resume restores motion
-	/// whatever other code changed in between.
+	/// Pauses the agent for f seconds; the stroll and chase coroutines leave it stopped until then.
+	/// past is taken but never used; Resume restores motion whatever other code changed in between.
 	/// </summary>
 	private IEnumerator Stop (float f) 
 	{
@@ -530,7 +532,7 @@ public class NPC : MonoBehaviour
 			wait = 0.1f;
 		}			
 		yield return new WaitForSeconds (wait);
-		if (nav.enabled == true) {
+		if (nav.enabled == true && Time.time >= notMoveUntil) {
 			nav.Resume ();
 		}
 	}
@@ -581,7 +583,7 @@ public class NPC : MonoBehaviour
 			}
 		}
 		yield return new WaitForSeconds (0.5f);
-		if (nav.enabled == true) {
+		if (nav.enabled == true && Time.time >= notMoveUntil) {
 			nav.Resume ();
 		}
 	}
@@ -627,7 +629,7 @@ public class NPC : MonoBehaviour
 		// Turns only while the walk flag is on; at a rate of 3 x deltaTime per step it eases in
 		// over several steps.
 		if (anim.GetBool ("walk")) {
-			Vector3 dir = b - a;
+			Vector3 dir = new Vector3 (b.x, a.y, b.z) - a;
 			Quaternion newRotation = Quaternion.LookRotation (dir);
 			transform.rotation = Quaternion.Slerp (transform.rotation, newRotation, Time.deltaTime * 3); 
 		}

@@ -124,7 +124,7 @@ public class NPCAttack : MonoBehaviour
 				// 近距離攻撃者(槍) => 距離が内であれば複数回攻撃
 				if (weapon == Weapon.Spear) 
 				{
-					if (npc.dist < 3.0f && timer > 1.0f) 
+					if (npc.dist < 3.0f && timer > 1.0f && dash == false) 
 					{
 						timer = 0;
 						int r = Random.Range (0, 4);
@@ -142,7 +142,7 @@ public class NPCAttack : MonoBehaviour
 				// 重剣使い
 				if (weapon == Weapon.HeavySword) 
 				{
-					if (npc.dist < 2.0f && timer > 1.5f) 
+					if (npc.dist < 2.0f && timer > 1.5f && dash == false) 
 					{
 						timer = 0;
 						int r = Random.Range (0, 4);
@@ -167,7 +167,7 @@ public class NPCAttack : MonoBehaviour
 				// 近距離攻撃者(剣、片手盾） => 距離が内であれば複数回攻撃
 				if (weapon == Weapon.Sword) 
 				{
-					if (npc.dist < 2.0f && timer > 1.0f) {
+					if (npc.dist < 2.0f && timer > 1.0f && dash == false) {
 						timer = 0;
 						int r = Random.Range (0, 5);
 						if (r == 0) {
@@ -228,13 +228,16 @@ public class NPCAttack : MonoBehaviour
 		yield return new WaitForSeconds (1.5f);
 		hits.GunShot (transform);
 		// Velocity is dir x 8, so projectile speed grows with distance (e.g. 10 m gives 80). The
-		// target is read again after 1.5 s, which throws if it was cleared meanwhile.
-		Vector3 dir = npc.target.position - transform.position;
-		GameObject go = hits.Bullet (transform.TransformPoint (0.0f, 1.0f, 1.0f), Quaternion.LookRotation (-dir));
-		go.transform.SetParent (transform);
-		go.tag = "npcWeapon";
-		go.GetComponent<Rigidbody> ().velocity = (dir * 8);
-		value = RandomValue (power);
+		// target is read again after 1.5 s; one cleared meanwhile gets no bullet.
+		if (npc.target != null) 
+		{
+			Vector3 dir = npc.target.position - transform.position;
+			GameObject go = hits.Bullet (transform.TransformPoint (0.0f, 1.0f, 1.0f), Quaternion.LookRotation (-dir));
+			go.transform.SetParent (transform);
+			go.tag = "npcWeapon";
+			go.GetComponent<Rigidbody> ().velocity = (dir * 8);
+			value = RandomValue (power);
+		}
 		yield return new WaitForSeconds (0.5f);
 		slerp = false;
 	}
@@ -267,7 +270,7 @@ public class NPCAttack : MonoBehaviour
 	private void SlerpToTarget (Vector3 a, Vector3 b) 
 	{
 		if (anim.GetBool ("walk")) {
-			Vector3 dir = b - a;
+			Vector3 dir = new Vector3 (b.x, a.y, b.z) - a;
 			Quaternion newRotation = Quaternion.LookRotation (dir);
 			transform.rotation = Quaternion.Slerp (transform.rotation, newRotation, Time.deltaTime * 4); 
 		}

@@ -166,12 +166,15 @@ public class NPCHealth : MonoBehaviour
 		
 		if (other.tag == "bomb") {
 			// A bomb ignores damagedByPlayer and damagedByNPC and deals a whole random 50 to 100.
-			// Random.Range with ints excludes the upper bound.
-			if (timer > 0.5f) {
+			// Random.Range with ints excludes the upper bound. A character already at or below zero
+			// is not hit again, and neverDie keeps at least 1 hp, as in Damaged.
+			if (timer > 0.5f && hp > 0) {
 				timer = 0;
 				hits.BombDamaged (transform.TransformPoint (0f, 1f, 0f));
 				float amount = Random.Range (50, 101);
 				hp -= amount;
+				if (hp <= 0 && neverDie)
+					hp = 1;
 				canvas.enabled = true;
 				slider.value = hp;
 				StartCoroutine (HitText (amount));

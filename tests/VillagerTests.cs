@@ -45,6 +45,35 @@ public class VillagerTests
 		UnityHost.Run(2f);
 		Assert.True(bandit.hp <= 0);
 		Assert.Equal(30f, PlayerHealth.exp);
+
+		// A bomb on the corpse pays no exp again; one on a villager that never dies leaves it 1 hp.
+		NPCHealth keeper = IslandScene.Villager("Keeper", c + new Vector3(6, 0, 0), Weapon.Sword).GetComponent<NPCHealth>();
+		keeper.neverDie = true;
+		keeper.hp = 40;
+		UnityHost.Run(1f);
+		Teleport(Player.position - Player.forward * 5);
+		Hits hits = GameObject.Find("Hits").GetComponent<Hits>();
+		hits.Bomb(bandit.transform.position + Vector3.up, Quaternion.identity);
+		hits.Bomb(keeper.transform.position + Vector3.up, Quaternion.identity);
+		UnityHost.Run(2f);
+		Assert.Equal(30f, PlayerHealth.exp);
+		Assert.Equal(1f, keeper.hp);
+
+		// A gunner stands still while it shoots; its target cleared before the shot, it fires none.
+		NPC gunner = IslandScene.Villager("Gunner", c + new Vector3(-10, 0, 0), Weapon.Gun);
+		NPC mark = IslandScene.Villager("Mark", c + new Vector3(-10, 0, 9), Weapon.Sword);
+		mark.behaviour = global::Behaviour.Standing;
+		gunner.target = mark.transform;
+		gunner.combat = true;
+		Animator shooting = gunner.GetComponent<Animator>();
+		for (int j = 0; j < 300 && !shooting.GetCurrentAnimatorStateInfo(0).IsName("gun"); j++) UnityHost.Step();
+		Vector3 at = gunner.transform.position;
+		UnityHost.Run(1.9f);
+		Assert.True(Vector3.Distance(at, gunner.transform.position) < 0.01f);
+		for (int j = 0; j < 300 && shooting.GetCurrentAnimatorStateInfo(0).IsName("gun"); j++) UnityHost.Step();
+		for (int j = 0; j < 300 && !shooting.GetCurrentAnimatorStateInfo(0).IsName("gun"); j++) UnityHost.Step();
+		gunner.SetTargetNull();
+		UnityHost.Run(2f);
 		Island.NoExceptions();
 	}
 
