@@ -38,6 +38,7 @@ public class BirdFriend : MonoBehaviour
 	bool down;
 	bool fly;
 	bool stop;
+	bool stopped;
 	float flyTimer;
 	MapController mc;
 	bool defaultUpdate = true;
@@ -113,7 +114,10 @@ public class BirdFriend : MonoBehaviour
 			if(!chase){ //Stroll Fly
 				if(!fly){ //Stroll
 					if(!stop){ //Stroll
-						if(nav.enabled){
+						// Only an agent stopped for a chat is resumed here, so the idle pause of
+						// StartToStroll holds.
+						if(nav.enabled && stopped){
+							stopped = false;
 							nav.Resume();
 						}
 
@@ -133,6 +137,7 @@ public class BirdFriend : MonoBehaviour
 					} else{ //Stroll Stop
 						if(nav.enabled){
 							nav.Stop();
+							stopped = true;
 						}
 						SlerpTo(transform.position, new Vector3(player.transform.position.x, transform.position.y, player.transform.position.z));
 					}

@@ -111,7 +111,16 @@ public class VillagerTests
 		BirdFriend bird = GameObject.FindGameObjectWithTag("birdFriend").GetComponent<BirdFriend>();
 		Assert.True(GameObject.Find("UIs").GetComponent<MapController>().GetPinExists(bird.transform));
 
+		// Strolling, it stands still while it plays an idle clip.
 		Transform b = bird.transform;
+		Animation clips = bird.GetComponent<Animation>();
+		for (int i = 0; i < 200; i++)
+		{
+			bool idle = clips.IsPlaying("idle1") || clips.IsPlaying("idle2") || clips.IsPlaying("idle3");
+			Vector3 p = b.position;
+			UnityHost.Step();
+			Assert.True(!idle || p.x == b.position.x && p.z == b.position.z);
+		}
 		for (int i = 0; i < 1000 && b.position.y < Terrain.activeTerrain.SampleHeight(b.position) + 1; i++) UnityHost.Step(); // it takes off
 		bird.DropChest(3);
 		UnityHost.Run(2f); // the chest falls to the ground
