@@ -45,11 +45,12 @@ public class NPCNonNav : MonoBehaviour {
 					anim.SetBool ("walk", false);
 					anim.SetBool ("run", false);
 					// An empty name is changed to "idle" for good, so the next visit falls through
-					// to PlayAnimClip.
+					// to PlayAnimClip. A sitting one sits down until the last 2 s of the stay.
 					if (animNames [index] == string.Empty || animNames [index] == null) {
 						animNames [index] = "idle";
 					} else if (animNames [index] == "sitting") {
-						StartCoroutine ("Sit", true);
+						if (timer < staySeconds [index] - 2)
+							StartCoroutine ("Sit", true);
 					} else if (!play) {
 						play = true;
 						StartCoroutine ("PlayAnimClip", animNames [index]);
@@ -70,6 +71,7 @@ public class NPCNonNav : MonoBehaviour {
 					if (timer > staySeconds [index]) {
 						timer = 0;
 						play = false;
+						StopCoroutine ("PlayAnimClip");
 						anim.SetTrigger ("idle");
 						index++;
 						if (index >= targets.Length) {
@@ -138,7 +140,8 @@ public class NPCNonNav : MonoBehaviour {
 			if (!stop) {
 				anim.SetTrigger (animNames [index]);
 			}
-			// The stay is split evenly among the loops. An animLoops of 0 plays nothing.
+			// The stay is split evenly among the loops, and leaving the waypoint stops what is left.
+			// An animLoops of 0 plays nothing.
 			yield return new WaitForSeconds ((float) staySeconds [index] / animLoops [index]);
 		}
 	}

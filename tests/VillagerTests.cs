@@ -100,6 +100,30 @@ public class VillagerTests
 		Teleport(house.position + house.forward * 30);
 		UnityHost.Run(1f);
 		Assert.False(villager.gameObject.activeSelf);
+
+		// Inside, a sitting villager stands up once before it leaves, and a spot's clip plays only there.
+		NPCNonNav nonNav = villager.GetComponent<NPCNonNav>();
+		Animator anim = villager.GetComponent<Animator>();
+		nonNav.animNames = new[] { "sitting", "idle" };
+		Teleport(house.position + house.forward * 3);
+		UnityHost.Run(1f);
+		house.GetComponent<NPCInOrOut>().SetMode(0);
+		int sits = 0;
+		for (int i = 0; i < 1000 && !(sits > 0 && nonNav.index == 1 && nonNav.moving); i++)
+		{
+			bool sitting = anim.GetCurrentAnimatorStateInfo(0).IsName("sitDown");
+			UnityHost.Step();
+			if (!sitting && anim.GetCurrentAnimatorStateInfo(0).IsName("sitDown")) sits++;
+		}
+		Assert.Equal(1, sits);
+		nonNav.animNames = new[] { "idle", "win" };
+		nonNav.animLoops = new[] { 1, 2 };
+		nonNav.speed = 0.5f;
+		for (int i = 0; i < 1500; i++)
+		{
+			UnityHost.Step();
+			Assert.False(nonNav.moving && anim.GetCurrentAnimatorStateInfo(0).IsName("win"));
+		}
 		Island.NoExceptions();
 	}
 
