@@ -203,7 +203,7 @@ public class BirdFriend : MonoBehaviour
 			// Below the water line the offset is set to waterHeight minus terrain height, so a
 			// terrain sample of 45 gives an offset of 5 and lifts the bird to the water surface.
 			if(transform.position.y < waterHeight && Terrain.activeTerrain.gameObject != null && Terrain.activeTerrain.gameObject.activeSelf){
-				float f = Terrain.activeTerrain.SampleHeight(transform.position);
+				float f = Terrain.activeTerrain.SampleHeight(transform.position) + Terrain.activeTerrain.transform.position.y;
 				f = waterHeight - f;
 				nav.baseOffset = f;
 				down = false;
@@ -235,7 +235,7 @@ public class BirdFriend : MonoBehaviour
 		for(int i = 0; i < 100; i++){ 
 			float f = Random.Range(-radius, radius);
 			float f2 = Random.Range(-radius, radius); 
-			float h = Terrain.activeTerrains[0].SampleHeight(new Vector3(f, 100f, f2));
+			float h = Terrain.activeTerrains[0].SampleHeight(new Vector3(f, 100f, f2)) + Terrain.activeTerrains[0].transform.position.y;
 			if(h > landHeight){
 				result = new Vector3(f, h, f2);
 				break;

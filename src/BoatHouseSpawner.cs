@@ -64,7 +64,7 @@ public class BoatHouseSpawner : MonoBehaviour {
 				
 
 
-				float height = Terrain.activeTerrain.SampleHeight (new Vector3 (x, 0, z));
+				float height = Terrain.activeTerrain.SampleHeight (new Vector3 (x, 0, z)) + Terrain.activeTerrain.transform.position.y;
 				// Only terrain heights between 50.5 and 65 are tried.
 				if (height > 50.5f && height < 65)
 				{
@@ -107,7 +107,7 @@ public class BoatHouseSpawner : MonoBehaviour {
 							Transform bo = h.transform.Find("Boat");
 							// Boat goes on the -4.5 side when the terrain there is above 50.5,
 							// else on the +4.5 side; its height is sampled on its side.
-							float boH = Terrain.activeTerrain.SampleHeight (h.transform.TransformPoint (-4.5f, 0, 0) );
+							float boH = Terrain.activeTerrain.SampleHeight (h.transform.TransformPoint (-4.5f, 0, 0) ) + Terrain.activeTerrain.transform.position.y;
 							if(boH > 50.5f)
 							{
 								bo.position = h.transform.TransformPoint (-4.5f, 0, 0);
@@ -115,7 +115,7 @@ public class BoatHouseSpawner : MonoBehaviour {
 							else
 							{
 								bo.position = h.transform.TransformPoint (4.5f, 0, 0);
-								boH = Terrain.activeTerrain.SampleHeight (bo.position);
+								boH = Terrain.activeTerrain.SampleHeight (bo.position) + Terrain.activeTerrain.transform.position.y;
 							}
 
 							bo.position = new Vector3(bo.transform.position.x, boH-.5f,  bo.transform.position.z);

@@ -149,7 +149,7 @@ public class EnemyCampSpawner : MonoBehaviour {
 
             // Each tent is set to terrain height, dropping offsetY, because the center moved and
             // the original ray heights no longer apply.
-            float newY = Terrain.activeTerrain.SampleHeight(pos);
+            float newY = Terrain.activeTerrain.SampleHeight(pos) + Terrain.activeTerrain.transform.position.y;
             go.transform.GetChild(i).position = new Vector3(pos.x, newY, pos.z);
         }
 

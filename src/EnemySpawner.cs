@@ -49,7 +49,7 @@ public class EnemySpawner : MonoBehaviour
 		y = this.gameObject.transform.position.y + radius;
 		z = this.gameObject.transform.position.z + Random.Range(-radius, radius);
 		Vector3 v = new Vector3(x, y, z);
-		float h = Terrain.activeTerrain.SampleHeight(v);
+		float h = Terrain.activeTerrain.SampleHeight(v) + Terrain.activeTerrain.transform.position.y;
 		v = new Vector3(x, h, z);
 		int i = Random.Range(0, enemies.Length);
 		GameObject g = Instantiate(enemies[i], v, enemies[i].transform.rotation);

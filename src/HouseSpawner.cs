@@ -108,7 +108,7 @@ public class HouseSpawner : MonoBehaviour {
                                     // ready.
                                     if (playerHome && go.name == "Home") {
                                         Vector3 homePos = go.transform.TransformPoint(0, 5, 4);
-                                        float homeHeight = Terrain.activeTerrain.SampleHeight(homePos);
+                                        float homeHeight = Terrain.activeTerrain.SampleHeight(homePos) + Terrain.activeTerrain.transform.position.y;
                                         player.transform.position = new Vector3(homePos.x, homeHeight, homePos.z);
                                         GameObject.Find("GameManager").GetComponent<GameManager>().isReadyForNewGame = true;
                                     }

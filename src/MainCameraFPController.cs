@@ -82,7 +82,7 @@ public class MainCameraFPController : MonoBehaviour {
 				// other on-screen controls.
 				if (touchX > 200.0f && touchX < Screen.width - 150 && !TouchFPController.touched) {
 					RotateAround (Input.GetTouch (0).deltaPosition.x);
-					ChangeHeight (Input.GetTouch (0).deltaPosition.y);
+					ChangeHeight (-Input.GetTouch (0).deltaPosition.y / 5.0f);
 				}
 			}
 		}

@@ -185,7 +185,7 @@ public class Player : MonoBehaviour {
 		float h = 0;
 		float[] heights = new float[Terrain.activeTerrains.Length];
 		for (int i = 0; i < Terrain.activeTerrains.Length; i++) {
-			heights [i] = Terrain.activeTerrains [i].SampleHeight (v3);
+			heights [i] = Terrain.activeTerrains [i].SampleHeight (v3) + Terrain.activeTerrains [i].transform.position.y;
 			if (h < heights [i])
 				h = heights [i];
 		}

@@ -19,10 +19,7 @@ public class PlayerRBController : MonoBehaviour {
    private float walkSpeed;
    private float runSpeed = 1f;
    
-   /// <summary>
-   /// Never assigned, so stays 0 and the Slerp in SlerpTowards leaves rotation unchanged.
-   /// </summary>
-   private float turnSpeed;
+   private float turnSpeed = 7f;
    
    private float maxSpeed = 5;
   

@@ -199,7 +199,7 @@ public class PlayerTPController : MonoBehaviour {
     
     
     private void WaterBlock() {
-        float height  =  Terrain.activeTerrain.SampleHeight (transform.TransformPoint(0f,0f,4f));
+        float height  =  Terrain.activeTerrain.SampleHeight (transform.TransformPoint(0f,0f,4f)) + Terrain.activeTerrain.transform.position.y;
         
         Debug.Log("heigt=" + height);
         

@@ -164,11 +164,12 @@ public class TouchFPController : MonoBehaviour, IPointerDownHandler, IDragHandle
 	}
 
 	/// <summary>
-	/// x and y are not reset here. They only feed input while touched is true, which is false after
-	/// release.
+	/// x and y are reset here, so a later touch without a drag gives no input.
 	/// </summary>
 	public void OnPointerUp(PointerEventData data){	
 		touched = false;
+		x = 0;
+		y = 0;
 		alpha = 0;
 		circle.color = new Color32 (255, 255, 255, alpha);
 		point.color = new Color32 (255, 255, 255, alpha);

@@ -333,6 +333,8 @@ public class TouchTPController : MonoBehaviour,IPointerDownHandler,IDragHandler,
 	public void OnPointerUp (PointerEventData data)
 	{
 		touched=false;
+		x=0;
+		y=0;
 		alpha=0;
 		circle.color=new Color32(255,255,255,alpha);
 		point.color=new Color32(255,255,255,alpha);

@@ -128,6 +128,11 @@ public class MovingTests
 		UnityHost.Run(1f);
 		pad.GetComponent<IPointerUpHandler>().OnPointerUp(e);
 		Assert.Equal(3.5f, Vector3.Dot(player.position - p, ahead), 1);
+		p = player.position; // a touch without a drag stands still
+		pad.GetComponent<IPointerDownHandler>().OnPointerDown(e);
+		UnityHost.Run(0.5f);
+		pad.GetComponent<IPointerUpHandler>().OnPointerUp(e);
+		Assert.True(Vector3.Distance(p, player.position) < 0.01f);
 		PointerDown jump = Island.Find("JumpButton").GetComponent<PointerDown>();
 		float height = Jump(() => jump.OnPointerDown(e), () => jump.OnPointerUp(e));
 		Assert.True(height > 1f);
@@ -146,6 +151,36 @@ public class MovingTests
 			UnityHost.Step();
 			Assert.False(pad.GetComponent<TouchTPController>().enabled);
 		}
+		else
+		{
+			// A finger dragged up the middle of the screen lowers the camera a little, as the mouse does.
+			float y = Cam.position.y;
+			UnityHost.SetTouches(new Touch { position = new Vector2(960, 540), deltaPosition = new Vector2(0, 1), phase = TouchPhase.Moved });
+			UnityHost.Run(0.1f);
+			UnityHost.SetTouches();
+			Assert.InRange(y - Cam.position.y, 0.1f, 1f);
+		}
+		Island.NoExceptions();
+	}
+
+	[Fact]
+	public void ThePlayerStartsAndComesHomeOnATerrainSetLower()
+	{
+		Island.Start();
+		UnityHost.RegisterScene(1, "Island", () =>
+		{
+			IslandScene.Build();
+			GameObject.Find("Terrain").transform.position = Vector3.down * 5;
+			GameObject.Find("HouseSpawner").GetComponent<HouseSpawner>().enabled = false;
+		});
+		UnityHost.LoadScene(1);
+		UnityHost.Step();
+		player = Island.Find("Player").transform;
+		Assert.Equal(IslandScene.GroundHeight - 5, player.position.y, 1);
+		Island.Find("HouseSpawner").GetComponent<HouseSpawner>().enabled = true;
+		UnityHost.Run(0.1f); // the player is at home, on the ground
+		float ground = IslandScene.Height(player.position.x, player.position.z) - 5;
+		Assert.InRange(player.position.y, ground - 0.2f, ground + 0.2f);
 		Island.NoExceptions();
 	}
 
@@ -175,6 +210,10 @@ public class MovingTests
 		UnityHost.SetKey(KeyCode.W, false);
 		UnityHost.Run(1f);
 		Assert.True(Vector3.Dot(player.position - p, Flat(Cam.forward).normalized) > 5f);
+		UnityHost.SetKey(KeyCode.D, true);
+		UnityHost.Run(1f);
+		UnityHost.SetKey(KeyCode.D, false);
+		Assert.True(Vector3.Dot(player.forward, Flat(Cam.right).normalized) > 0.9f); // it turns to the right
 		Assert.True(Jump(() => UnityHost.SetKey(KeyCode.Space, true), () => UnityHost.SetKey(KeyCode.Space, false)) > 5f);
 		Island.NoExceptions();
 	}
