@@ -30,6 +30,7 @@ public class Player : MonoBehaviour {
 
 	private float timer = 0;
 	private bool slerp;
+	private bool jumpDown;
 	public static bool talking = false;
 	public static float waterHeight = 48.5f;
 	public static float groundSlope = 0.0f;
@@ -138,6 +139,12 @@ public class Player : MonoBehaviour {
 		transform.position = new Vector3 (transform.position.x, GetHighestSample (transform.position), transform.position.z);
 	}
 
+	// A press shows for one frame, which may run no physics step: it is kept for the next FixedUpdate.
+	void Update () {
+		if (Input.GetButtonDown ("Jump"))
+			jumpDown = true;
+	}
+
 	// FixedUpdate is lastly called during the physics update
 	void FixedUpdate () {
 		if (!underWater) {
@@ -149,7 +156,7 @@ public class Player : MonoBehaviour {
 		}
 		if (underWater) {
 			if (transform.position.y > waterHeight - 0.96f) {
-				if (jumpButton.down || Input.GetButtonDown ("Jump")) {
+				if (jumpButton.down || jumpDown) {
 					jumpButton.down = false;
 					anim.SetBool ("treadingWater", true);
 					run = false;
@@ -177,6 +184,7 @@ public class Player : MonoBehaviour {
 				jump = true;
 			}
 		}
+		jumpDown = false;
 	}
 
 	private float GetHighestSample (Vector3 v3) {

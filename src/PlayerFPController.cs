@@ -31,6 +31,7 @@ public class PlayerFPController : MonoBehaviour
 	private float osx, osy;
 
 	private float groundSlope = 0;
+	private bool spaceDown;
     #endregion
 
 	void Awake()
@@ -50,6 +51,13 @@ public class PlayerFPController : MonoBehaviour
 	
 		walkSpeed = GetComponent<Player>().walkSpeed;
 		defaultSpeed = walkSpeed;
+	}
+	
+	// A press shows for one frame, which may run no physics step: it is kept for the next FixedUpdate.
+	void Update()
+	{
+		if(Input.GetKeyDown(KeyCode.Space))
+			spaceDown = true;
 	}
 	
 	void FixedUpdate() 
@@ -122,6 +130,7 @@ public class PlayerFPController : MonoBehaviour
 		}
 
 		controller.Move(moveDirection * Time.deltaTime);
+		spaceDown = false;
 	}
 
 	void InWater()
@@ -153,7 +162,7 @@ public class PlayerFPController : MonoBehaviour
 		}
 
 		// control in water
-		if(Player.underWater && Input.GetKeyDown(KeyCode.Space) && Player.jump)
+		if(Player.underWater && spaceDown && Player.jump)
 		{
 			moveDirection.y = jumpSpeed;
 		}

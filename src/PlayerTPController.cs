@@ -24,6 +24,7 @@ public class PlayerTPController : MonoBehaviour {
     private GameObject forward;
     private GameObject back;
     private float timer;
+    private bool jumpDown, spaceDown;
     
     
     /// <summary>
@@ -50,7 +51,11 @@ public class PlayerTPController : MonoBehaviour {
         defaultSpeed = walkSpeed;
     }
     
-    
+    // A press shows for one frame, which may run no physics step: it is kept for the next FixedUpdate.
+    private void Update() {
+        if(Input.GetButtonDown("Jump")) jumpDown = true;
+        if(Input.GetKeyDown(KeyCode.Space)) spaceDown = true;
+    }
     
     private void FixedUpdate() {
         
@@ -111,13 +116,13 @@ public class PlayerTPController : MonoBehaviour {
             runSpeed = 0.5f;
             anim.SetBool ("sneak",true);
         }
-        if(Input.GetKeyUp(KeyCode.LeftControl)) {
+        else if(anim.GetBool("sneak")) {
             runSpeed = 1f;
             anim.SetBool ("sneak",false);
         }
         
         // Jumping is blocked in water, when Player.jump is false and on slopes of 55 or more.
-        if(controller.isGrounded && Input.GetButtonDown("Jump") && !Player.underWater  && Player.jump && Player.groundSlope < 55) {
+        if(controller.isGrounded && jumpDown && !Player.underWater  && Player.jump && Player.groundSlope < 55) {
             anim.SetTrigger("jump");
             if (!anim.GetBool("run")) {
                 moveDirection.y = jumpSpeed;
@@ -137,7 +142,7 @@ public class PlayerTPController : MonoBehaviour {
         } 
        
         controller.Move(moveDirection * Time.deltaTime);
-         
+        jumpDown = spaceDown = false;
          
     }
     
@@ -191,7 +196,7 @@ public class PlayerTPController : MonoBehaviour {
         }
         
         // Space gives repeated upward strokes underwater, unlike the grounded-only land jump.
-        if(Player.underWater && Input.GetKeyDown(KeyCode.Space) && Player.jump ) {
+        if(Player.underWater && spaceDown && Player.jump ) {
             moveDirection.y = jumpSpeed ;
         }
     }

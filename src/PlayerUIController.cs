@@ -84,7 +84,7 @@ public class PlayerUIController : MonoBehaviour
             }
             // Checked outside the timer gate so the release is never lost, even right after a
             // press.
-            if (Input.GetKeyUp(KeyCode.M) & hold)
+            if (!Input.GetKey(KeyCode.M) & hold)
             {
                 Debug.Log("Up");
                 hold = false;

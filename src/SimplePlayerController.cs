@@ -22,6 +22,7 @@ public class SimplePlayerController : MonoBehaviour {
 	private GameObject left;
 	private GameObject forward;
 	private GameObject back;
+	private bool jumpDown;
 
 	void Awake(){
 		this.gameObject.tag = "Player";
@@ -73,6 +74,11 @@ public class SimplePlayerController : MonoBehaviour {
 		back = GameObject.Find ("CameraBack");
 	}
 
+	// A press shows for one frame, which may run no physics step: it is kept for the next FixedUpdate.
+	void Update () {
+		if (Input.GetButtonDown ("Jump"))
+			jumpDown = true;
+	}
 
 	void FixedUpdate () {
 
@@ -123,14 +129,13 @@ public class SimplePlayerController : MonoBehaviour {
 			runSpeed = 0.5f;
 			anim.SetBool("sneak", true);
 		}
-
-		if (Input.GetKeyUp (KeyCode.RightShift)) {
+		else if (anim.GetBool ("sneak")) {
 			runSpeed = 1f;
 			anim.SetBool ("sneak", false);
 		}
 
 		//jumping
-		if ( controller.isGrounded && Input.GetButtonDown ("Jump")) {
+		if ( controller.isGrounded && jumpDown) {
 			anim.SetTrigger ("jump");
 			// A running jump launches 1.5 times higher, 15 instead of 10.
 			if (!anim.GetBool ("run"))
@@ -146,6 +151,7 @@ public class SimplePlayerController : MonoBehaviour {
 
 		// Apply move
 		controller.Move (moveDirection * Time.deltaTime);
+		jumpDown = false;
 	}
 
 
