@@ -209,11 +209,13 @@ public class MainCameraTPController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only stores the values; the camera moves to the new target over the following FixedUpdates.
+	/// Stores the values and spreads the helpers for the new radius; the camera moves to the new
+	/// target over the following FixedUpdates.
 	/// </summary>
 	public void SetTarget (Transform t, float r, float h) {
 		target = t;
 		radius = r;
 		height = h;
+		SetRadius ();
 	}
 }
