@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Gathering (J6): a tree, rock, bush or grass set down where the player can reach it.
+/// Gathering: a tree, rock, bush or grass set down where the player can reach it.
 /// </summary>
 public static partial class IslandScene
 {

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J5 attack, J8 damage/level/death, J9 enemies (issue 4).</summary>
+/// <summary>Attacking, damage, levels and death, and the enemies.</summary>
 public class FightingTests
 {
 	static GameObject Player() { return GameObject.FindGameObjectWithTag("Player"); }
@@ -27,7 +27,7 @@ public class FightingTests
 	}
 
 	[Fact]
-	public void J5_ASlotTapDrawsTheWeaponAndTheNextActionAttacks()
+	public void ASlotTapDrawsTheWeaponAndTheNextActionAttacks()
 	{
 		Island.Start();
 		PlayerAttack attack = Player().GetComponent<PlayerAttack>();
@@ -50,7 +50,7 @@ public class FightingTests
 	}
 
 	[Fact]
-	public void J5_APressDuringTheCooldownQueuesACombo()
+	public void APressDuringTheCooldownQueuesACombo()
 	{
 		Island.Start();
 		DrawAxe();
@@ -63,7 +63,7 @@ public class FightingTests
 	}
 
 	[Fact]
-	public void J8_EnemyHitsLowerHpAndDeathFadesOutToTheTitle()
+	public void EnemyHitsLowerHpAndDeathFadesOutToTheTitle()
 	{
 		Island.Start();
 		IslandScene.PlaceEnemy("RatkinWarrior", 1.5f);
@@ -84,7 +84,7 @@ public class FightingTests
 	}
 
 	[Fact]
-	public void J8_ADisabledEnemyWeaponDoesNoDamage()
+	public void ADisabledEnemyWeaponDoesNoDamage()
 	{
 		Island.Start();
 		UnityHost.Run(1f);
@@ -108,7 +108,7 @@ public class FightingTests
 	}
 
 	[Fact]
-	public void J8_TheLevelRisesAtTheExpThreshold()
+	public void TheLevelRisesAtTheExpThreshold()
 	{
 		Island.Start();
 		PlayerHealth health = Player().GetComponent<PlayerHealth>();
@@ -126,7 +126,7 @@ public class FightingTests
 	}
 
 	[Fact]
-	public void J9_AMeleeEnemyChasesAttacksAndDiesToTheAxePayingExpAndLoot()
+	public void AMeleeEnemyChasesAttacksAndDiesToTheAxePayingExpAndLoot()
 	{
 		Island.Start();
 		GameObject enemy = IslandScene.PlaceEnemy("RatkinWarrior", 8);
@@ -147,7 +147,7 @@ public class FightingTests
 	}
 
 	[Fact]
-	public void J9_TheGunnerShootsThePlayerDeadWithoutLiftingHimAndWins()
+	public void TheGunnerShootsThePlayerDeadWithoutLiftingHimAndWins()
 	{
 		Island.Start();
 		UnityHost.Run(0.5f);

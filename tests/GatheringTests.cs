@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J6 gathering (cut, break, pick up) and J7 the inventory (stacks, a full inventory, dragging,
+/// Gathering (cut, break, pick up) and the inventory (stacks, a full inventory, dragging,
 /// eating from the quick bar).
 /// </summary>
 public class GatheringTests

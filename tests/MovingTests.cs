@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>J2-J4: keyboard, touch and the other controllers carry the player (and the boat); the camera follows.</summary>
+/// <summary>Keyboard, touch and the other controllers carry the player (and the boat); the camera follows.</summary>
 public class MovingTests
 {
 	Transform player;

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J17 (story triggers, dialogue, Set* scripts) and J18 (map, minimap, settings, rate prompt, boat).</summary>
+/// <summary>Story triggers, dialogue and the Set* scripts; the map, minimap, settings, rate prompt and boat.</summary>
 public class StoryTests
 {
 	static GameObject UI(string path) { return Island.Find("UIs").transform.Find(path).gameObject; }

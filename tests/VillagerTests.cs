@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J10 (villagers live and fight) and J11 (the bird friend and its chest).</summary>
+/// <summary>Villagers live and fight; the bird friend and its chest.</summary>
 public class VillagerTests
 {
 	static Transform Player { get { return GameObject.FindGameObjectWithTag("Player").transform; } }
