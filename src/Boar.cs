@@ -185,10 +185,10 @@ public class Boar : MonoBehaviour //Enemy 'Boar', Function moving and attack at 
 	}
 
 	IEnumerator CheckMoving(){
-		Vector3 v1 = transform.position;
+		Vector3 start = transform.position;
 		yield return new WaitForSeconds(0.5f);
-		Vector3 v2 = transform.position;
-		float dist = Vector3.Distance(v1, v2);
+		Vector3 end = transform.position;
+		float dist = Vector3.Distance(start, end);
 
 		// Moving under 0.1 units in 0.5 s plays idle, then after one second clears both modes so
 		// the next tick picks stroll or chase afresh.
