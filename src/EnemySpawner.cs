@@ -52,8 +52,8 @@ public class EnemySpawner : MonoBehaviour
 		float h = Terrain.activeTerrain.SampleHeight(v) + Terrain.activeTerrain.transform.position.y;
 		v = new Vector3(x, h, z);
 		int i = Random.Range(0, enemies.Length);
-		GameObject g = Instantiate(enemies[i], v, enemies[i].transform.rotation);
-		g.transform.SetParent(this.gameObject.transform);
+		GameObject enemy = Instantiate(enemies[i], v, enemies[i].transform.rotation);
+		enemy.transform.SetParent(this.gameObject.transform);
 		if (!unlimited) { totalLimit--; }
 	}
 }
