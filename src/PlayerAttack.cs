@@ -191,7 +191,7 @@ public class PlayerAttack : MonoBehaviour
 	float RandomValue(float v)
 	{
 		int i = Random.Range(7, 13);
-		float y = Mathf.Round((float)v / i);
+		float y = Mathf.Round(v / i);
 		float gen = Mathf.Round(v - Random.Range(-y, y));
 
 		return gen;
