@@ -192,8 +192,6 @@ public class PlayerAttack : MonoBehaviour
 	{
 		int i = Random.Range(7, 13);
 		float y = Mathf.Round(v / i);
-		float gen = Mathf.Round(v - Random.Range(-y, y));
-
-		return gen;
+		return Mathf.Round(v - Random.Range(-y, y));
 	}
 }
