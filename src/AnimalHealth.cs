@@ -61,8 +61,8 @@ public class AnimalHealth : MonoBehaviour
 		}
 		if (canvas.enabled)
 		{
-			Vector3 worldPosition = cam.WorldToScreenPoint(new Vector3(transform.position.x, transform.position.y + sliderHeight, transform.position.z));
-			slider.transform.position = new Vector3(worldPosition.x, worldPosition.y, 0);
+			Vector3 screenPosition = cam.WorldToScreenPoint(new Vector3(transform.position.x, transform.position.y + sliderHeight, transform.position.z));
+			slider.transform.position = new Vector3(screenPosition.x, screenPosition.y, 0);
 		}
 	}
 
