@@ -191,9 +191,7 @@ public class PlayerAttack : MonoBehaviour
 	float RandomValue(float v)
 	{
 		int i = Random.Range(7, 13);
-		float y = Mathf.Round((float)v / i);
-		float gen = Mathf.Round(v - Random.Range(-y, y));
-
-		return gen;
+		float y = Mathf.Round(v / i);
+		return Mathf.Round(v - Random.Range(-y, y));
 	}
 }
