@@ -97,16 +97,16 @@ public class Player : MonoBehaviour {
 			}
 		} else {
 			// Touch controllers go on the PlayerTouchPad object, not on the player.
-			GameObject player = GameObject.Find ("PlayerTouchPad");
+			GameObject touchPad = GameObject.Find ("PlayerTouchPad");
 			if (thirdPerson) {
-				touchTPController = player.GetComponent<TouchTPController> ();
+				touchTPController = touchPad.GetComponent<TouchTPController> ();
 				if (touchTPController == null) {
-					touchTPController = player.AddComponent<TouchTPController> ();
+					touchTPController = touchPad.AddComponent<TouchTPController> ();
 				}
 			} else {
-				touchFPController = player.GetComponent<TouchFPController> ();
+				touchFPController = touchPad.GetComponent<TouchFPController> ();
 				if (touchFPController == null) {
-					touchFPController = player.AddComponent<TouchFPController> ();
+					touchFPController = touchPad.AddComponent<TouchFPController> ();
 				}
 			}
 		}
