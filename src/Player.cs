@@ -187,13 +187,13 @@ public class Player : MonoBehaviour {
 		jumpDown = false;
 	}
 
-	private float GetHighestSample (Vector3 v3) {
+	private float GetHighestSample (Vector3 position) {
 		// Starting at 0 means the result is 0 when no terrain is active or all samples are
 		// negative.
 		float h = 0;
 		float[] heights = new float[Terrain.activeTerrains.Length];
 		for (int i = 0; i < Terrain.activeTerrains.Length; i++) {
-			heights [i] = Terrain.activeTerrains [i].SampleHeight (v3) + Terrain.activeTerrains [i].transform.position.y;
+			heights [i] = Terrain.activeTerrains [i].SampleHeight (position) + Terrain.activeTerrains [i].transform.position.y;
 			if (h < heights [i])
 				h = heights [i];
 		}
