@@ -477,11 +477,11 @@ public class NPC : MonoBehaviour
 		for (int i = 0; i < 30; i++) 
 		{
 			// 座標
-			Vector3 insideUnitSphere  = center + UnityEngine.Random.insideUnitSphere * range;
+			Vector3 randomPoint = center + UnityEngine.Random.insideUnitSphere * range;
 			// 条件に満足する値が返ってきた時
 			NavMeshHit hit;
 			// Navigationのレイヤー対象設定 -1すべての対象
-			if (NavMesh.SamplePosition (insideUnitSphere, out hit, 1.0f, NavMesh.AllAreas)) 
+			if (NavMesh.SamplePosition (randomPoint, out hit, 1.0f, NavMesh.AllAreas)) 
 			{
 				if (swim == true) {
 					result = hit.position;
