@@ -598,8 +598,8 @@ public class NPC : MonoBehaviour
 		// Ray starts at the NPC's x/z but 1 m above the other transform's y, and goes 2 m forward
 		// on the Default layer only. A hit whose name equals the target's counts as facing it and
 		// stops walking; anything else keeps walking.
-		Vector3 dirV3 = new Vector3 (transform.position.x, t.position.y + 1.0f, transform.position.z);
-		Ray ray = new Ray(dirV3, transform.forward);
+		Vector3 origin = new Vector3 (transform.position.x, t.position.y + 1.0f, transform.position.z);
+		Ray ray = new Ray(origin, transform.forward);
 		RaycastHit hit;
 		float rayLength = 2;
 		int layerMask = LayerMask.GetMask ("Default");
