@@ -543,10 +543,10 @@ public class NPC : MonoBehaviour
 	/// </summary>
 	private IEnumerator CheckMoving () 
 	{
-		Vector3 v0 = transform.position;
+		Vector3 oldPosition = transform.position;
 		yield return new WaitForSeconds (0.2f);
-		Vector3 v1 = transform.position;
-		float d = Vector3.Distance (v0, v1);
+		Vector3 newPosition = transform.position;
+		float d = Vector3.Distance (oldPosition, newPosition);
 		if (d < 0.05f) {
 			moving = false;
 		} 
