@@ -367,11 +367,10 @@ public class NPC : MonoBehaviour
 
 	/// <summary>
 	/// Pauses the agent for f seconds; the stroll and chase coroutines leave it stopped until then.
-	/// past is taken but never used; Resume restores motion whatever other code changed in between.
+	/// Resume restores motion whatever other code changed in between.
 	/// </summary>
 	private IEnumerator Stop (float f) 
 	{
-		float past = nav.speed;
 		if (nav.enabled == true) {
 			nav.Stop ();
 		}
