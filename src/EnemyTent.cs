@@ -117,7 +117,7 @@ public class EnemyTent : MonoBehaviour {
 
     IEnumerator Shake(int t) {
         for (int i = 0; i < t; i++) {
-            Vector3 v3 = transform.position;
+            Vector3 savedPosition = transform.position;
             float f1, f2;
             // Random.Range with ints excludes the upper bound, so offsets are -3..2 divided by 30,
             // from -0.1 to about 0.067.
@@ -128,7 +128,7 @@ public class EnemyTent : MonoBehaviour {
             transform.position = new Vector3(transform.position.x + f1, transform.position.y, transform.position.z + f2);
             yield return new WaitForSeconds(0.02f);
             // Restoring the saved position after each step keeps the shake from drifting the tent.
-            transform.position = v3;
+            transform.position = savedPosition;
         }
     }
 
