@@ -118,14 +118,14 @@ public class EnemyTent : MonoBehaviour {
     IEnumerator Shake(int t) {
         for (int i = 0; i < t; i++) {
             Vector3 savedPosition = transform.position;
-            float f1, f2;
+            float offsetX, offsetZ;
             // Random.Range with ints excludes the upper bound, so offsets are -3..2 divided by 30,
             // from -0.1 to about 0.067.
-            f1 = Random.Range(-3, 3);
-            f1 = f1 / 30f;
-            f2 = Random.Range(-3, 3);
-            f2 = f2 / 30f;
-            transform.position = new Vector3(transform.position.x + f1, transform.position.y, transform.position.z + f2);
+            offsetX = Random.Range(-3, 3);
+            offsetX = offsetX / 30f;
+            offsetZ = Random.Range(-3, 3);
+            offsetZ = offsetZ / 30f;
+            transform.position = new Vector3(transform.position.x + offsetX, transform.position.y, transform.position.z + offsetZ);
             yield return new WaitForSeconds(0.02f);
             // Restoring the saved position after each step keeps the shake from drifting the tent.
             transform.position = savedPosition;
