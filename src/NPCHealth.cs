@@ -127,9 +127,9 @@ public class NPCHealth : MonoBehaviour
 		
 		yield return new WaitForSeconds (0.1f);
 		Vector3 pos = transform.position;
-		Vector3 v3 = cam.WorldToScreenPoint(new Vector3(pos.x, pos.y + 1, pos.z));
+		Vector3 screenPoint = cam.WorldToScreenPoint(new Vector3(pos.x, pos.y + 1, pos.z));
 		Quaternion q = Quaternion.Euler (0, 0, 0);
-		GameObject go = Instantiate (hitText, v3, q);
+		GameObject go = Instantiate (hitText, screenPoint, q);
 		go.transform.SetParent (transform.Find ("Canvas").transform);
 		go.transform.GetChild (0).GetComponent<Text> ().text = value.ToString ();
 		go.transform.GetChild (0).GetComponent<Text> ().color = Color.red;
