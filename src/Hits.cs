@@ -86,9 +86,9 @@ public class Hits : MonoBehaviour
         {
             // Lifts the point one unit above pos before converting it to screen pixels, so the
             // number floats over the target.
-            Vector3 cameraPosition = cam.WorldToScreenPoint(new Vector3(pos.x, pos.y + 1, pos.z));
+            Vector3 screenPoint = cam.WorldToScreenPoint(new Vector3(pos.x, pos.y + 1, pos.z));
             Quaternion rotation = Quaternion.Euler(0, 0, 00);
-            GameObject t = Instantiate(hitText, cameraPosition, rotation);
+            GameObject t = Instantiate(hitText, screenPoint, rotation);
             // The default SetParent keeps the world position, so the instance stays at the
             // computed screen point.
             t.transform.SetParent(playerUI.transform);
