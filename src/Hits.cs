@@ -87,7 +87,7 @@ public class Hits : MonoBehaviour
             // Lifts the point one unit above pos before converting it to screen pixels, so the
             // number floats over the target.
             Vector3 screenPoint = cam.WorldToScreenPoint(new Vector3(pos.x, pos.y + 1, pos.z));
-            Quaternion rotation = Quaternion.Euler(0, 0, 00);
+            Quaternion rotation = Quaternion.Euler(0, 0, 0);
             GameObject t = Instantiate(hitText, screenPoint, rotation);
             // The default SetParent keeps the world position, so the instance stays at the
             // computed screen point.
