@@ -357,8 +357,7 @@ public class Hits : MonoBehaviour
             src.clip = clip;
             // Random.Range with ints excludes the upper bound, so the pitch is 0.8, 0.9, 1.0 or
             // 1.1 and never 1.2.
-            float rate = Random.Range(8, 12) / 10.0f;
-            src.pitch = rate;
+            src.pitch = Random.Range(8, 12) / 10.0f;
 
             src.Play();
         }
