@@ -165,9 +165,9 @@ public class GameManager : MonoBehaviour
 		{
 			if (parent.GetChild(j).childCount > 0)
 			{
-				GameObject g = parent.GetChild(j).GetChild(0).gameObject;
-				names[j] = g.name;
-				numbers[j] = g.GetComponent<ItemData>().number;
+				GameObject item = parent.GetChild(j).GetChild(0).gameObject;
+				names[j] = item.name;
+				numbers[j] = item.GetComponent<ItemData>().number;
 			}
 			else
 			{
