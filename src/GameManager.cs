@@ -198,8 +198,7 @@ public class GameManager : MonoBehaviour
 		{
 			foreach (Flowchart f in flowcharts)
 			{
-				float d = f.GetFloatVariable("Var");
-				dictionary[f.name] = d;
+				dictionary[f.name] = f.GetFloatVariable("Var");
 			}
 		}
 	}
