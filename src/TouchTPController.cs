@@ -216,9 +216,9 @@ public class TouchTPController : MonoBehaviour,IPointerDownHandler,IDragHandler,
 
 
 	void Slerp (Vector3 p,Vector3 t){
-		var q = t - p;
-		Quaternion w = Quaternion.LookRotation (q);
-		player.transform.rotation = Quaternion.Slerp (player.transform.rotation, w, Time.deltaTime * turnSpeed);
+		var direction = t - p;
+		Quaternion rotation = Quaternion.LookRotation (direction);
+		player.transform.rotation = Quaternion.Slerp (player.transform.rotation, rotation, Time.deltaTime * turnSpeed);
 	}
 
 	void SlerpForward(Vector3 p,Vector3 t){
@@ -227,9 +227,9 @@ public class TouchTPController : MonoBehaviour,IPointerDownHandler,IDragHandler,
 		// nothing mid-air on land.
 		if((!Player.underWater && controller.isGrounded) || Player.underWater)
 		{		
-			var q = t - p;
-			Quaternion w = Quaternion.LookRotation (q);
-			player.transform.rotation = Quaternion.Slerp (player.transform.rotation, w, Time.deltaTime * turnSpeed);
+			var direction = t - p;
+			Quaternion rotation = Quaternion.LookRotation (direction);
+			player.transform.rotation = Quaternion.Slerp (player.transform.rotation, rotation, Time.deltaTime * turnSpeed);
 			// Vertical speed is kept aside because the forward vector would overwrite it.
 			float yStoreS = moveDirection.y;
 			moveDirection = player.transform.forward * walkSpeed*runSpeed*customSpeed;
