@@ -78,7 +78,7 @@ public class TouchTPController : MonoBehaviour,IPointerDownHandler,IDragHandler,
 	}
 
 
-	Vector3 v;
+	Vector3 destination;
 	float timer;
 	void FixedUpdate () {
 
@@ -94,26 +94,26 @@ public class TouchTPController : MonoBehaviour,IPointerDownHandler,IDragHandler,
 			// step and the later target (forward/back) wins the final direction.
 			if(x>radius)
 			{
-				v = new Vector3 (right.transform.position.x, player.transform.position.y, right.transform.position.z);
-				SlerpForward (player.transform.position, v);
+				destination = new Vector3 (right.transform.position.x, player.transform.position.y, right.transform.position.z);
+				SlerpForward (player.transform.position, destination);
 			}
 
 			if(x<-radius)
 			{
-				v = new Vector3 (left.transform.position.x, player.transform.position.y, left.transform.position.z);
-				SlerpForward (player.transform.position, v);
+				destination = new Vector3 (left.transform.position.x, player.transform.position.y, left.transform.position.z);
+				SlerpForward (player.transform.position, destination);
 			}
 
 			if(y>radius)
 			{
-				v = new Vector3 (forward.transform.position.x, player.transform.position.y, forward.transform.position.z);
-				SlerpForward (player.transform.position, v);
+				destination = new Vector3 (forward.transform.position.x, player.transform.position.y, forward.transform.position.z);
+				SlerpForward (player.transform.position, destination);
 			}
 
 			if(y<-radius)
 			{
-				v = new Vector3 (back.transform.position.x, player.transform.position.y, back.transform.position.z);
-				SlerpForward (player.transform.position, v);
+				destination = new Vector3 (back.transform.position.x, player.transform.position.y, back.transform.position.z);
+				SlerpForward (player.transform.position, destination);
 			}
 
 			
