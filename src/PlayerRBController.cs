@@ -94,24 +94,20 @@ public class PlayerRBController : MonoBehaviour {
             }
         }
         if(Input.GetKey (KeyCode.D)) {
-            Vector3 r = right.transform.position ;
-            Vector3 destination = new Vector3 (r.x,transform.position.y , right.transform.position.z );
+            Vector3 destination = new Vector3 (right.transform.position.x,transform.position.y , right.transform.position.z );
             SlerpTowards(transform.position , destination);
         }
         if(Input.GetKey (KeyCode.A)) {
-            Vector3 l = left.transform.position ;
-            Vector3 destination = new Vector3 (l.x,transform.position.y , left.transform.position.z );
+            Vector3 destination = new Vector3 (left.transform.position.x,transform.position.y , left.transform.position.z );
             SlerpTowards(transform.position , destination);
         }
         
         if(Input.GetKey (KeyCode.W)) {
-            Vector3 f = forward.transform.position ;
-            Vector3 destination = new Vector3 (f.x,transform.position.y , forward.transform.position.z );
+            Vector3 destination = new Vector3 (forward.transform.position.x,transform.position.y , forward.transform.position.z );
             SlerpTowards(transform.position , destination);
         }
         if(Input.GetKey (KeyCode.S)) {
-            Vector3 b = back.transform.position ;
-            Vector3 destination = new Vector3 (b.x,transform.position.y , back.transform.position.z );
+            Vector3 destination = new Vector3 (back.transform.position.x,transform.position.y , back.transform.position.z );
             SlerpTowards(transform.position , destination);
         }
     
