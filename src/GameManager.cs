@@ -165,9 +165,9 @@ public class GameManager : MonoBehaviour
 		{
 			if (parent.GetChild(j).childCount > 0)
 			{
-				GameObject g = parent.GetChild(j).GetChild(0).gameObject;
-				names[j] = g.name;
-				numbers[j] = g.GetComponent<ItemData>().number;
+				GameObject item = parent.GetChild(j).GetChild(0).gameObject;
+				names[j] = item.name;
+				numbers[j] = item.GetComponent<ItemData>().number;
 			}
 			else
 			{
@@ -198,8 +198,7 @@ public class GameManager : MonoBehaviour
 		{
 			foreach (Flowchart f in flowcharts)
 			{
-				float d = f.GetFloatVariable("Var");
-				dictionary[f.name] = d;
+				dictionary[f.name] = f.GetFloatVariable("Var");
 			}
 		}
 	}

@@ -86,9 +86,9 @@ public class Hits : MonoBehaviour
         {
             // Lifts the point one unit above pos before converting it to screen pixels, so the
             // number floats over the target.
-            Vector3 cameraPosition = cam.WorldToScreenPoint(new Vector3(pos.x, pos.y + 1, pos.z));
-            Quaternion rotation = Quaternion.Euler(0, 0, 00);
-            GameObject t = Instantiate(hitText, cameraPosition, rotation);
+            Vector3 screenPoint = cam.WorldToScreenPoint(new Vector3(pos.x, pos.y + 1, pos.z));
+            Quaternion rotation = Quaternion.Euler(0, 0, 0);
+            GameObject t = Instantiate(hitText, screenPoint, rotation);
             // The default SetParent keeps the world position, so the instance stays at the
             // computed screen point.
             t.transform.SetParent(playerUI.transform);
@@ -357,8 +357,7 @@ public class Hits : MonoBehaviour
             src.clip = clip;
             // Random.Range with ints excludes the upper bound, so the pitch is 0.8, 0.9, 1.0 or
             // 1.1 and never 1.2.
-            float rate = Random.Range(8, 12) / 10.0f;
-            src.pitch = rate;
+            src.pitch = Random.Range(8, 12) / 10.0f;
 
             src.Play();
         }

@@ -367,11 +367,10 @@ public class NPC : MonoBehaviour
 
 	/// <summary>
 	/// Pauses the agent for f seconds; the stroll and chase coroutines leave it stopped until then.
-	/// past is taken but never used; Resume restores motion whatever other code changed in between.
+	/// Resume restores motion whatever other code changed in between.
 	/// </summary>
 	private IEnumerator Stop (float f) 
 	{
-		float past = nav.speed;
 		if (nav.enabled == true) {
 			nav.Stop ();
 		}
@@ -477,11 +476,11 @@ public class NPC : MonoBehaviour
 		for (int i = 0; i < 30; i++) 
 		{
 			// 座標
-			Vector3 insideUnitSphere  = center + UnityEngine.Random.insideUnitSphere * range;
+			Vector3 randomPoint = center + UnityEngine.Random.insideUnitSphere * range;
 			// 条件に満足する値が返ってきた時
 			NavMeshHit hit;
 			// Navigationのレイヤー対象設定 -1すべての対象
-			if (NavMesh.SamplePosition (insideUnitSphere, out hit, 1.0f, NavMesh.AllAreas)) 
+			if (NavMesh.SamplePosition (randomPoint, out hit, 1.0f, NavMesh.AllAreas)) 
 			{
 				if (swim == true) {
 					result = hit.position;
@@ -543,10 +542,10 @@ public class NPC : MonoBehaviour
 	/// </summary>
 	private IEnumerator CheckMoving () 
 	{
-		Vector3 v0 = transform.position;
+		Vector3 oldPosition = transform.position;
 		yield return new WaitForSeconds (0.2f);
-		Vector3 v1 = transform.position;
-		float d = Vector3.Distance (v0, v1);
+		Vector3 newPosition = transform.position;
+		float d = Vector3.Distance (oldPosition, newPosition);
 		if (d < 0.05f) {
 			moving = false;
 		} 
@@ -598,8 +597,8 @@ public class NPC : MonoBehaviour
 		// Ray starts at the NPC's x/z but 1 m above the other transform's y, and goes 2 m forward
 		// on the Default layer only. A hit whose name equals the target's counts as facing it and
 		// stops walking; anything else keeps walking.
-		Vector3 dirV3 = new Vector3 (transform.position.x, t.position.y + 1.0f, transform.position.z);
-		Ray ray = new Ray(dirV3, transform.forward);
+		Vector3 origin = new Vector3 (transform.position.x, t.position.y + 1.0f, transform.position.z);
+		Ray ray = new Ray(origin, transform.forward);
 		RaycastHit hit;
 		float rayLength = 2;
 		int layerMask = LayerMask.GetMask ("Default");
