@@ -178,9 +178,9 @@ public class MainCameraFPController : MonoBehaviour {
 	// only if the gameObject exists sets the alpha for all its materials
 	private void SetAlpha (GameObject go, float a) {
 		if (go != null) {
-			for (int i = 0; i < ((MeshRenderer)go.GetComponent<MeshRenderer>()).materials.Length; i++) {
-				Color tmp = ((MeshRenderer)go.GetComponent<MeshRenderer>()).materials [i].color;
-				((MeshRenderer)go.GetComponent<MeshRenderer>()).materials [i].color = new Color (tmp.r, tmp.g, tmp.b, a);
+			for (int i = 0; i < go.GetComponent<MeshRenderer>().materials.Length; i++) {
+				Color tmp = go.GetComponent<MeshRenderer>().materials [i].color;
+				go.GetComponent<MeshRenderer>().materials [i].color = new Color (tmp.r, tmp.g, tmp.b, a);
 			}
 		}
 	}
