@@ -308,10 +308,10 @@ public class BirdFriend : MonoBehaviour
 	}
 
 	IEnumerator CheckMoving(){
-		Vector3 v1 = transform.position;
+		Vector3 startPos = transform.position;
 		yield return new WaitForSeconds(0.2f);
-		Vector3 v2 = transform.position;
-		float dist = Vector3.Distance(v1, v2);
+		Vector3 endPos = transform.position;
+		float dist = Vector3.Distance(startPos, endPos);
 
 		// Less than 0.05 units moved in 0.2 s counts as stuck, which makes the next tick pick a
 		// new stroll or fly point.
