@@ -238,11 +238,11 @@ public class BirdFriend : MonoBehaviour
 	Vector3 GetLandPoint(float radius = 500f, float landHeight = 50f){
 		Vector3 result = Vector3.zero; 
 		for(int i = 0; i < 100; i++){ 
-			float f = Random.Range(-radius, radius);
-			float f2 = Random.Range(-radius, radius); 
-			float h = Terrain.activeTerrains[0].SampleHeight(new Vector3(f, 100f, f2)) + Terrain.activeTerrains[0].transform.position.y;
+			float x = Random.Range(-radius, radius);
+			float z = Random.Range(-radius, radius); 
+			float h = Terrain.activeTerrains[0].SampleHeight(new Vector3(x, 100f, z)) + Terrain.activeTerrains[0].transform.position.y;
 			if(h > landHeight){
-				result = new Vector3(f, h, f2);
+				result = new Vector3(x, h, z);
 				break;
 			}
 		}
