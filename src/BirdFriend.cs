@@ -392,9 +392,7 @@ public class BirdFriend : MonoBehaviour
 
 //For Fungus Flowchart integeration ---------------------------------------------
 	public float GetVar(){
-		float res = 0;
-		res = flowchart.GetFloatVariable("Var");
-		return res;
+		return flowchart.GetFloatVariable("Var");
 	}
 
 	public void SetVar(float f = 0){
@@ -402,9 +400,7 @@ public class BirdFriend : MonoBehaviour
 	}
 
 	public int GetInt(string name){
-		int res = 0;
-		res = flowchart.GetIntegerVariable(name);
-		return res;
+		return flowchart.GetIntegerVariable(name);
 	}
 
 	public void SetInt(string name, int i = 0){
