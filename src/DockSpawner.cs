@@ -129,9 +129,9 @@ public class DockSpawner : MonoBehaviour
 			{
 				if ( transform.GetChild (j) != t )
 				{
-					GameObject g = transform.GetChild (j).gameObject;
-					list.Remove (g);
-					Destroy (g);
+					GameObject child = transform.GetChild (j).gameObject;
+					list.Remove (child);
+					Destroy (child);
 				}
 			}
 			// Lists are replaced so the loop in FixedUpdate stops after this dock.
