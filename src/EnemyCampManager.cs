@@ -108,8 +108,7 @@ public class EnemyCampManager : MonoBehaviour
 		}
 
 		// level must be a valid child index here.
-		GameObject g = transform.GetChild (l).gameObject;
-		g.SetActive (true);
+		transform.GetChild (l).gameObject.SetActive (true);
 
 		invasion = true;
 		waitForBird = false;
