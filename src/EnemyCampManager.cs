@@ -122,7 +122,7 @@ public class EnemyCampManager : MonoBehaviour
 
 	bool IsLevelClear(int l)
 	{
-		bool b = true;
+		bool clear = true;
 
 		Transform t = transform.GetChild (l);
 
@@ -131,21 +131,21 @@ public class EnemyCampManager : MonoBehaviour
 		for (int i = 0; i < ss.Length; i++)
 		{
 			if (ss [i].standby > 0) {
-				b = false;
+				clear = false;
 				break;
 			}
 		}
 
-		if (b) {
+		if (clear) {
 			for (int i = 0; i < ss.Length; i++)
 			{
 				if (ss [i].transform.childCount > 0) {
-					b = false;
+					clear = false;
 					break;
 				}
 			}
 		}
-		return b;
+		return clear;
 	}
 
 	public void ClearEnemyInvasion()
