@@ -53,12 +53,12 @@ public class EnemyCamp : MonoBehaviour
 
 		// NPCs held in the camp are moved out to the GameManager's parent before the camp is
 		// destroyed.
-		NPC[] n = GetComponentsInChildren<NPC>();
+		NPC[] npcs = GetComponentsInChildren<NPC>();
 		GameManager gm = GetComponentInParent<GameManager> ();
-		for(int i=0; i<n.Length; i++)
+		for(int i=0; i<npcs.Length; i++)
 		{
-			n[i].GetComponent<OutOfPlayer> ().enabled = true;
-			n[i].transform.parent = gm.transform.parent;
+			npcs[i].GetComponent<OutOfPlayer> ().enabled = true;
+			npcs[i].transform.parent = gm.transform.parent;
 		}
 
 		hits.CenterTextUI ("Destroyed Enemy Camp", string.Empty);
