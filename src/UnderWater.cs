@@ -23,10 +23,10 @@ public class UnderWater : MonoBehaviour
 
 	void Update()
 	{
-		bool b = transform.position.y < Player.waterHeight;
-		if (b != below)
+		bool belowNow = transform.position.y < Player.waterHeight;
+		if (belowNow != below)
 		{
-			below = b;
+			below = belowNow;
 			if (below)
 			{
 				RenderSettings.fog = true;
