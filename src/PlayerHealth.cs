@@ -185,13 +185,13 @@ public class PlayerHealth : MonoBehaviour {
     }
     
     /// <summary>
-    /// Spreads v by about a seventh to a twelfth: for v 30 and rate 10, vv is 3 and the result lies
+    /// Spreads v by about a seventh to a twelfth: for v 30 and divisor 10, vv is 3 and the result lies
     /// in roughly 27 to 33. Values below the divisor give vv 0 and no spread.
     /// </summary>
     float RandomValue(float v) {
         
-        float rate = Random.Range(7,13);
-        float vv = Mathf.Floor(v / rate);
+        float divisor = Random.Range(7,13);
+        float vv = Mathf.Floor(v / divisor);
         float random = v - Random.Range(-vv,vv);
         return random;  
     }
