@@ -192,8 +192,7 @@ public class PlayerHealth : MonoBehaviour {
         
         float divisor = Random.Range(7,13);
         float vv = Mathf.Floor(v / divisor);
-        float random = v - Random.Range(-vv,vv);
-        return random;  
+        return v - Random.Range(-vv,vv);
     }
     
     public void AddHp(float f) {
