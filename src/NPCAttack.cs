@@ -292,7 +292,6 @@ public class NPCAttack : MonoBehaviour
 		// 9-11.
 		int i = Random.Range (7, 13);
 		float d = Mathf.Round(v / i);
-		float p = Mathf.Round(v - UnityEngine.Random.Range (-d, d));
-		return p;
+		return Mathf.Round(v - UnityEngine.Random.Range (-d, d));
 	}
 }
