@@ -400,13 +400,13 @@ public class EnemyGolem : MonoBehaviour
 
     {
 
-        Vector3 o = transform.position;
+        Vector3 startPos = transform.position;
 
         yield return new WaitForSeconds(0.5f);
 
-        Vector3 s = transform.position;
+        Vector3 endPos = transform.position;
 
-        float d = Vector3.Distance(o, s);
+        float d = Vector3.Distance(startPos, endPos);
 
         // Moving less than 0.1 in 0.5 s counts as stuck, and the next tick picks a new target.
         if (d < 0.1f)
