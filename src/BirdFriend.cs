@@ -238,11 +238,11 @@ public class BirdFriend : MonoBehaviour
 	Vector3 GetLandPoint(float radius = 500f, float landHeight = 50f){
 		Vector3 result = Vector3.zero; 
 		for(int i = 0; i < 100; i++){ 
-			float f = Random.Range(-radius, radius);
-			float f2 = Random.Range(-radius, radius); 
-			float h = Terrain.activeTerrains[0].SampleHeight(new Vector3(f, 100f, f2)) + Terrain.activeTerrains[0].transform.position.y;
+			float x = Random.Range(-radius, radius);
+			float z = Random.Range(-radius, radius); 
+			float h = Terrain.activeTerrains[0].SampleHeight(new Vector3(x, 100f, z)) + Terrain.activeTerrains[0].transform.position.y;
 			if(h > landHeight){
-				result = new Vector3(f, h, f2);
+				result = new Vector3(x, h, z);
 				break;
 			}
 		}
@@ -308,10 +308,10 @@ public class BirdFriend : MonoBehaviour
 	}
 
 	IEnumerator CheckMoving(){
-		Vector3 v1 = transform.position;
+		Vector3 startPos = transform.position;
 		yield return new WaitForSeconds(0.2f);
-		Vector3 v2 = transform.position;
-		float dist = Vector3.Distance(v1, v2);
+		Vector3 endPos = transform.position;
+		float dist = Vector3.Distance(startPos, endPos);
 
 		// Less than 0.05 units moved in 0.2 s counts as stuck, which makes the next tick pick a
 		// new stroll or fly point.
@@ -392,9 +392,7 @@ public class BirdFriend : MonoBehaviour
 
 //For Fungus Flowchart integeration ---------------------------------------------
 	public float GetVar(){
-		float res = 0;
-		res = flowchart.GetFloatVariable("Var");
-		return res;
+		return flowchart.GetFloatVariable("Var");
 	}
 
 	public void SetVar(float f = 0){
@@ -402,9 +400,7 @@ public class BirdFriend : MonoBehaviour
 	}
 
 	public int GetInt(string name){
-		int res = 0;
-		res = flowchart.GetIntegerVariable(name);
-		return res;
+		return flowchart.GetIntegerVariable(name);
 	}
 
 	public void SetInt(string name, int i = 0){
