@@ -102,22 +102,22 @@ public class SettingsController : MonoBehaviour
 			SetResolution(resolutionDropdown.value);
 		});
 		densitySlider.onValueChanged.AddListener(delegate {
-			SetDensity((float)densitySlider.value);
+			SetDensity(densitySlider.value);
 		});
 		farSlider.onValueChanged.AddListener(delegate {
-			SetFar((float)farSlider.value);
+			SetFar(farSlider.value);
 		});
 		sensitivitySlider.onValueChanged.AddListener(delegate {
-			SetSensitivity((float)sensitivitySlider.value);
+			SetSensitivity(sensitivitySlider.value);
 		});
 		distanceSlider.onValueChanged.AddListener(delegate {
-			SetDistance((float)distanceSlider.value);
+			SetDistance(distanceSlider.value);
 		});
 		musicSlider.onValueChanged.AddListener(delegate {
-			SetMusicVolume((float)musicSlider.value);
+			SetMusicVolume(musicSlider.value);
 		});
 		soundSlider.onValueChanged.AddListener(delegate {
-			SetSoundVolume((float)soundSlider.value);
+			SetSoundVolume(soundSlider.value);
 		});
 		shadowTypeDropdown.onValueChanged.AddListener(delegate {
 			SetShadowType(shadowTypeDropdown.value);
