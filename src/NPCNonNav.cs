@@ -142,7 +142,7 @@ public class NPCNonNav : MonoBehaviour {
 			}
 			// The stay is split evenly among the loops, and leaving the waypoint stops what is left.
 			// An animLoops of 0 plays nothing.
-			yield return new WaitForSeconds ((float) staySeconds [index] / animLoops [index]);
+			yield return new WaitForSeconds (staySeconds [index] / animLoops [index]);
 		}
 	}
 
