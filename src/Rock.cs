@@ -104,7 +104,7 @@ public class Rock : MonoBehaviour
 	{
 		Vector3 texPos = cam.WorldToScreenPoint(new Vector3(pos.x, pos.y + 1, pos.z));
 		Quaternion texRot = Quaternion.Euler(0, 0, 0);
-		GameObject texObj = Instantiate(hitText, texPos, texRot) as GameObject;
+		GameObject texObj = Instantiate(hitText, texPos, texRot);
 		texObj.transform.SetParent(transform.Find("Canvas").transform);
 		texObj.transform.GetChild(0).GetComponent<Text>().text = value.ToString();
 		texObj.transform.GetChild(0).GetComponent<Text>().color = color;
