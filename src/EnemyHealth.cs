@@ -95,8 +95,8 @@ public class EnemyHealth : MonoBehaviour
         }
         if (canvas.activeSelf)
         {
-            Vector3 worldPosition = cam.WorldToScreenPoint (new Vector3 (transform.position.x, transform.position.y + sliderHeight, transform.position.z));
-            sliderPosition.transform.position = new Vector3 (worldPosition.x, worldPosition.y, 0);
+            Vector3 screenPosition = cam.WorldToScreenPoint (new Vector3 (transform.position.x, transform.position.y + sliderHeight, transform.position.z));
+            sliderPosition.transform.position = new Vector3 (screenPosition.x, screenPosition.y, 0);
         }
         // Children from index 1 are damage numbers added by HitText. They are pinned 2 units above
         // the pivot each step.
@@ -105,8 +105,8 @@ public class EnemyHealth : MonoBehaviour
             for (int i = 1; i < canvas.transform.childCount; i++)
             {
                 GameObject text = canvas.transform.GetChild(i).gameObject;
-                Vector3 worldPosition = cam.WorldToScreenPoint (new Vector3 (transform.position.x, transform.position.y + 2, transform.position.z));
-                text.transform.position = new Vector3 (worldPosition.x, worldPosition.y, 0);
+                Vector3 screenPosition = cam.WorldToScreenPoint (new Vector3 (transform.position.x, transform.position.y + 2, transform.position.z));
+                text.transform.position = new Vector3 (screenPosition.x, screenPosition.y, 0);
             }
         }
         if (hp <= 0 && sink)
