@@ -164,9 +164,7 @@ public class PlayerBoat : MonoBehaviour
 			v[1] = dock.transform.TransformPoint(3, 0, -6);
 			v[2] = dock.transform.TransformPoint(-3, 0, -6);
 
-			Vector3 v3 = GetMinSampleHeightPosition(v);
-
-			transform.position = v3;
+			transform.position = GetMinSampleHeightPosition(v);
 			// The height is fixed at 50.2 whatever the candidate's own y.
 			transform.position = new Vector3(transform.position.x, 50.2f, transform.position.z);
 
