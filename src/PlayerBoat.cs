@@ -157,14 +157,14 @@ public class PlayerBoat : MonoBehaviour
 		{
 			GameObject dock = ds.transform.GetChild(0).gameObject;
 
-			Vector3[] v = new Vector3[3];
+			Vector3[] candidates = new Vector3[3];
 			// Three candidates lie 6 units behind the first dock, at its centre and 3 units to
 			// either side. The one over the lowest terrain is used.
-			v[0] = dock.transform.TransformPoint(0, 0, -6);
-			v[1] = dock.transform.TransformPoint(3, 0, -6);
-			v[2] = dock.transform.TransformPoint(-3, 0, -6);
+			candidates[0] = dock.transform.TransformPoint(0, 0, -6);
+			candidates[1] = dock.transform.TransformPoint(3, 0, -6);
+			candidates[2] = dock.transform.TransformPoint(-3, 0, -6);
 
-			transform.position = GetMinSampleHeightPosition(v);
+			transform.position = GetMinSampleHeightPosition(candidates);
 			// The height is fixed at 50.2 whatever the candidate's own y.
 			transform.position = new Vector3(transform.position.x, 50.2f, transform.position.z);
 
