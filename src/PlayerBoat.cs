@@ -185,14 +185,14 @@ public class PlayerBoat : MonoBehaviour
 	/// <summary>
 	/// Needs at least one point. On a tie the earlier point wins.
 	/// </summary>
-	Vector3 GetMinSampleHeightPosition(Vector3[] v3s)
+	Vector3 GetMinSampleHeightPosition(Vector3[] points)
 	{
 		int id = 0;
-		float current = Terrain.activeTerrain.SampleHeight(v3s[0]);
+		float current = Terrain.activeTerrain.SampleHeight(points[0]);
 
-		for(int i=1; i<v3s.Length; i++)
+		for(int i=1; i<points.Length; i++)
 		{
-			float cur = Terrain.activeTerrain.SampleHeight(v3s[i]);
+			float cur = Terrain.activeTerrain.SampleHeight(points[i]);
 
 			if(cur < current)
 			{
@@ -201,7 +201,7 @@ public class PlayerBoat : MonoBehaviour
 			}
 		}
 
-		return v3s[id];
+		return points[id];
 	}
 
 	public void Sailing(bool b)
