@@ -188,15 +188,15 @@ public class PlayerBoat : MonoBehaviour
 	Vector3 GetMinSampleHeightPosition(Vector3[] points)
 	{
 		int id = 0;
-		float current = Terrain.activeTerrain.SampleHeight(points[0]);
+		float lowest = Terrain.activeTerrain.SampleHeight(points[0]);
 
 		for(int i=1; i<points.Length; i++)
 		{
 			float cur = Terrain.activeTerrain.SampleHeight(points[i]);
 
-			if(cur < current)
+			if(cur < lowest)
 			{
-				current = cur;
+				lowest = cur;
 				id = i;
 			}
 		}
