@@ -138,7 +138,6 @@ public class SellController : MonoBehaviour
     {
         if (itemPanel.childCount > 0)
         {
-            ItemData item = itemPanel.GetChild(0).GetComponent<ItemData>();
             // Uses the panel's sellingPrice, not a value from the item.
             StartCoroutine("UpdateGolds", sellingPrice);
             Destroy(itemPanel.GetChild(0).gameObject);
