@@ -206,26 +206,26 @@ public class CraftController : MonoBehaviour {
                         string tname = r_name;
                         // Builds a simple plural for the message, e.g. "Berry" with 3 needed gives
                         // "Required 3 Berries", "Torch" gives "Torches".
-                        string lastChar = tname.Substring(tname.Length - 1);
-                        if (lastChar == "y")
+                        string ending = tname.Substring(tname.Length - 1);
+                        if (ending == "y")
                         {
                             tname = tname.Remove(tname.Length - 1);
-                            lastChar = "ies";
+                            ending = "ies";
                         }
-                        else if (lastChar == "s")
+                        else if (ending == "s")
                         {
-                            lastChar = "es";
+                            ending = "es";
                         }
-                        else if (lastChar == "h")
+                        else if (ending == "h")
                         {
-                            lastChar = "es";
+                            ending = "es";
                         }
                         else
                         {
-                            lastChar = "s";
+                            ending = "s";
                         }
                         infoText.color = Color.red;
-                        infoText.text = "Required " + r_num + " " + tname + lastChar;
+                        infoText.text = "Required " + r_num + " " + tname + ending;
                         check = false;
                         break;
                     }
