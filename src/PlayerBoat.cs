@@ -157,16 +157,14 @@ public class PlayerBoat : MonoBehaviour
 		{
 			GameObject dock = ds.transform.GetChild(0).gameObject;
 
-			Vector3[] v = new Vector3[3];
+			Vector3[] candidates = new Vector3[3];
 			// Three candidates lie 6 units behind the first dock, at its centre and 3 units to
 			// either side. The one over the lowest terrain is used.
-			v[0] = dock.transform.TransformPoint(0, 0, -6);
-			v[1] = dock.transform.TransformPoint(3, 0, -6);
-			v[2] = dock.transform.TransformPoint(-3, 0, -6);
+			candidates[0] = dock.transform.TransformPoint(0, 0, -6);
+			candidates[1] = dock.transform.TransformPoint(3, 0, -6);
+			candidates[2] = dock.transform.TransformPoint(-3, 0, -6);
 
-			Vector3 v3 = GetMinSampleHeightPosition(v);
-
-			transform.position = v3;
+			transform.position = GetMinSampleHeightPosition(candidates);
 			// The height is fixed at 50.2 whatever the candidate's own y.
 			transform.position = new Vector3(transform.position.x, 50.2f, transform.position.z);
 
@@ -187,23 +185,23 @@ public class PlayerBoat : MonoBehaviour
 	/// <summary>
 	/// Needs at least one point. On a tie the earlier point wins.
 	/// </summary>
-	Vector3 GetMinSampleHeightPosition(Vector3[] v3s)
+	Vector3 GetMinSampleHeightPosition(Vector3[] points)
 	{
 		int id = 0;
-		float current = Terrain.activeTerrain.SampleHeight(v3s[0]);
+		float lowest = Terrain.activeTerrain.SampleHeight(points[0]);
 
-		for(int i=1; i<v3s.Length; i++)
+		for(int i=1; i<points.Length; i++)
 		{
-			float cur = Terrain.activeTerrain.SampleHeight(v3s[i]);
+			float cur = Terrain.activeTerrain.SampleHeight(points[i]);
 
-			if(cur < current)
+			if(cur < lowest)
 			{
-				current = cur;
+				lowest = cur;
 				id = i;
 			}
 		}
 
-		return v3s[id];
+		return points[id];
 	}
 
 	public void Sailing(bool b)
