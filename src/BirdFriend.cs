@@ -308,10 +308,10 @@ public class BirdFriend : MonoBehaviour
 	}
 
 	IEnumerator CheckMoving(){
-		Vector3 startPos = transform.position;
+		Vector3 start = transform.position;
 		yield return new WaitForSeconds(0.2f);
-		Vector3 endPos = transform.position;
-		float dist = Vector3.Distance(startPos, endPos);
+		Vector3 end = transform.position;
+		float dist = Vector3.Distance(start, end);
 
 		// Less than 0.05 units moved in 0.2 s counts as stuck, which makes the next tick pick a
 		// new stroll or fly point.

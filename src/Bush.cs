@@ -106,10 +106,10 @@ public class Bush : MonoBehaviour {
     /// </summary>
     private IEnumerator Shake(int t) {
         for (int i = 0; i < t; i++) {
-            Vector3 startPos = transform.position;
+            Vector3 originalPosition = transform.position;
             transform.position = new Vector3(transform.position.x + Random.Range(-3, 3) / 30f, transform.position.y, transform.position.z + Random.Range(-3, 3) / 30f);
             yield return new WaitForSeconds(.02f);
-            transform.position = startPos;
+            transform.position = originalPosition;
         }
         SpawnFruit();
     }

@@ -400,13 +400,13 @@ public class EnemyGolem : MonoBehaviour
 
     {
 
-        Vector3 startPos = transform.position;
+        Vector3 start = transform.position;
 
         yield return new WaitForSeconds(0.5f);
 
-        Vector3 endPos = transform.position;
+        Vector3 end = transform.position;
 
-        float d = Vector3.Distance(startPos, endPos);
+        float d = Vector3.Distance(start, end);
 
         // Moving less than 0.1 in 0.5 s counts as stuck, and the next tick picks a new target.
         if (d < 0.1f)

@@ -117,7 +117,7 @@ public class EnemyTent : MonoBehaviour {
 
     IEnumerator Shake(int t) {
         for (int i = 0; i < t; i++) {
-            Vector3 savedPosition = transform.position;
+            Vector3 originalPosition = transform.position;
             float offsetX, offsetZ;
             // Random.Range with ints excludes the upper bound, so offsets are -3..2 divided by 30,
             // from -0.1 to about 0.067.
@@ -128,7 +128,7 @@ public class EnemyTent : MonoBehaviour {
             transform.position = new Vector3(transform.position.x + offsetX, transform.position.y, transform.position.z + offsetZ);
             yield return new WaitForSeconds(0.02f);
             // Restoring the saved position after each step keeps the shake from drifting the tent.
-            transform.position = savedPosition;
+            transform.position = originalPosition;
         }
     }
 

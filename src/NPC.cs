@@ -542,10 +542,10 @@ public class NPC : MonoBehaviour
 	/// </summary>
 	private IEnumerator CheckMoving () 
 	{
-		Vector3 oldPosition = transform.position;
+		Vector3 start = transform.position;
 		yield return new WaitForSeconds (0.2f);
-		Vector3 newPosition = transform.position;
-		float d = Vector3.Distance (oldPosition, newPosition);
+		Vector3 end = transform.position;
+		float d = Vector3.Distance (start, end);
 		if (d < 0.05f) {
 			moving = false;
 		} 

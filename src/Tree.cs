@@ -119,7 +119,7 @@ public class Tree : MonoBehaviour
 	{
 		for (int i=0; i<t; i++)
 		{
-			Vector3 startPos = transform.position;
+			Vector3 originalPosition = transform.position;
 			// The int overload excludes 3, so the offset ranges from -0.1 to about 0.067.
 			float x = Random.Range(-3, 3);
 			x = x / 30;
@@ -127,7 +127,7 @@ public class Tree : MonoBehaviour
 			z = z / 30;
 			transform.position = new Vector3(transform.position.x +x, transform.position.y, transform.position.z + z);
 			yield return new WaitForSeconds(0.02f);
-			transform.position = startPos;
+			transform.position = originalPosition;
 		}
 
 		SpawnFruit();
