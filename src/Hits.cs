@@ -322,7 +322,7 @@ public class Hits : MonoBehaviour
         srcs[0].Play();
     }
 
-    public void AudioLeveUp()
+    public void AudioLevelUp()
     {
         srcs[1].volume = 0.25f;
         srcs[1].clip = levelUpClip;

@@ -225,7 +225,7 @@ public class PlayerHealth : MonoBehaviour {
         if(exp < maxExp) expSlider.value = exp;
         else {
             hits.CenterText ("Level Up");
-            hits.AudioLeveUp();
+            hits.AudioLevelUp();
            
             exp -= maxExp;
             expSlider.value = exp;
