@@ -349,7 +349,7 @@ public class InventoryController : MonoBehaviour
     /// Returns the first stack with this name and room left (under 99); stacks in inventory are
     /// checked before quick slots.
     /// </summary>
-    public GameObject FindAvilableItem(string name)
+    public GameObject FindAvailableItem(string name)
     {
         GameObject item = null;
         List<ItemData> vItems = new List<ItemData>();
@@ -430,7 +430,7 @@ public class InventoryController : MonoBehaviour
     {
         bool complete = false;
 
-        GameObject item = FindAvilableItem(name);
+        GameObject item = FindAvailableItem(name);
         if (item != null)
         {
             ItemData id = item.GetComponent<ItemData>();
