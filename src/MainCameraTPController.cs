@@ -17,7 +17,7 @@ public class MainCameraTPController : MonoBehaviour {
 	private GameObject main;
 	private GameObject player;
 	private Canvas playerUI;
-	private Canvas boadUI;
+	private Canvas boatUI;
 	private Vector3 offset;
 	private Vector3 lookAtPosition;
 	private Vector3 targetPosition;
@@ -62,7 +62,7 @@ public class MainCameraTPController : MonoBehaviour {
 	void Start () {
 		player = GameObject.FindGameObjectWithTag ("Player");
 		playerUI = GameObject.Find ("PlayerUI").GetComponent<Canvas> ();
-		boadUI = GameObject.Find ("BoatUI").GetComponent<Canvas> ();
+		boatUI = GameObject.Find ("BoatUI").GetComponent<Canvas> ();
 		target = player.transform;
 		transform.position = target.TransformPoint (0.0f, height, -radius);
 		lookAtPosition = target.TransformPoint (0.0f, height, 0.0f);
@@ -80,7 +80,7 @@ public class MainCameraTPController : MonoBehaviour {
 		transform.position = lookAtPosition + offset;
 
 		// Input is read while either the player UI or the boat UI canvas is on.
-		if (playerUI.enabled || boadUI.enabled) {
+		if (playerUI.enabled || boatUI.enabled) {
 			if (Input.GetKey (KeyCode.L)) {
 				RotateAround (2.0f * SettingsController.sensitivity);
 			}
